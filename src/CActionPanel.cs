@@ -49,7 +49,7 @@ public class CActionPanel : CGameScreen
 	{
 		base.OnEnable();
 
-		// Every showing of the panel re-enables all four actions, clearing any story locks set on
+		// Every showing of the panel re-enables all four actions, clearing any tutorial locks set on
 		// earlier presses.
 		SetActionPanelButtonStates(true, true, true, true);
 	}
@@ -75,14 +75,12 @@ public class CActionPanel : CGameScreen
 				if(!this.mpHireOfficerButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Hire);}
 				
-				// In story mode the button is locked and the tutorial callback fires even when the
+				// In the tutorial the button is locked and the tutorial callback fires even when the
 				// press found it already disabled, so the callback can run more than once.
-				if (CGameManager.meGameMode == EGameMode.GM_Story)
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
 				{
 					this.mpHireOfficerButton.disabled = true;
 
-					// The cast throws if a story-mode game is not a CGameStoryTutorial, which
-					// fails before the callback is reached.
 					CGameStoryTutorial lStory = (CGameStoryTutorial)lGame;
 
 					if (lGame.onHireTroopsButtonPress != null)
@@ -97,7 +95,7 @@ public class CActionPanel : CGameScreen
 				if(!this.mpRedeployButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Redeploy);}
 				
-				if (CGameManager.meGameMode == EGameMode.GM_Story)
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
 				{
 					this.mpRedeployButton.disabled = true;
 					
@@ -115,7 +113,7 @@ public class CActionPanel : CGameScreen
 				if(!this.mpInternalAffairsButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Affairs);}
 				
-				if (CGameManager.meGameMode == EGameMode.GM_Story)
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
 				{
 					this.mpInternalAffairsButton.disabled = true;
 					
@@ -133,7 +131,7 @@ public class CActionPanel : CGameScreen
 				if(!this.mpIntelButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Intel);}
 				
-				if (CGameManager.meGameMode == EGameMode.GM_Story)
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
 				{
 					this.mpIntelButton.disabled = true;
 					

@@ -61,11 +61,11 @@ public class CAttackPanel : CGameScreen
 				lGame.ChangeGameState(EGameState.GS_Target);
 				CUIManager.HideOverlay("Attack", 0.2f);
 
-				// Enabled first, then disabled again in story mode, so the end-phase button stays
-				// off during the story.
+				// Enabled first, then disabled again in the tutorial, so the end-phase button stays
+				// off during the tutorial.
 				lGame.UIScreen.SetEndPhaseButtonState(true);
 
-				if(CGameManager.meGameMode == EGameMode.GM_Story)
+				if(CGameManager.meGameMode == EGameMode.GM_Tutorial)
 				{
 					lGame.UIScreen.SetEndPhaseButtonState(false);
 				}

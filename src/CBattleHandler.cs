@@ -452,7 +452,7 @@ public class CBattleHandler
 				// result must not remove troops a second time.
 				if(!mbBattleSkipped)
 				{
-					mpDefenceRegion.RemoveTroops();
+					mpDefenceRegion.RemoveTroops(1);
 				}
 			}
 			else
@@ -462,7 +462,7 @@ public class CBattleHandler
 				BloodSpriteID = i;
 				if(!mbBattleSkipped)
 				{
-					mpAttackRegion.RemoveTroops();
+					mpAttackRegion.RemoveTroops(1);
 				}
 			}
 		}
@@ -533,12 +533,12 @@ public class CBattleHandler
 					if(mlDefenceRolls[i] >= mlAttackRolls[i])
 					{
 						//Defender Wins
-						mpAttackRegion.RemoveTroops();
+						mpAttackRegion.RemoveTroops(1);
 					}
 					else
 					{
 						//Attacker Wins
-						mpDefenceRegion.RemoveTroops();
+						mpDefenceRegion.RemoveTroops(1);
 					}				
 				}				
 			}
@@ -581,12 +581,12 @@ public class CBattleHandler
 					if(mlDefenceRolls[i] >= mlAttackRolls[i])
 					{
 						//Defender Wins
-						mpAttackRegion.RemoveTroops();
+						mpAttackRegion.RemoveTroops(1);
 					}
 					else
 					{
 						//Attacker Wins
-						mpDefenceRegion.RemoveTroops();
+						mpDefenceRegion.RemoveTroops(1);
 					}				
 				}				
 			}
@@ -652,12 +652,12 @@ public class CBattleHandler
 						if(mlDefenceRolls[i] >= mlAttackRolls[i])
 						{
 							//Defender Wins
-							mpAttackRegion.RemoveTroops();
+							mpAttackRegion.RemoveTroops(1);
 						}
 						else
 						{
 							//Attacker Wins
-							mpDefenceRegion.RemoveTroops();
+							mpDefenceRegion.RemoveTroops(1);
 						}				
 					}
 				}

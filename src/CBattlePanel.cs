@@ -402,10 +402,10 @@ public class CBattlePanel : CGameScreen
 		// The shown bonus is the faction's temporary attack value, plus the region bonus only when
 		// the region's bonus type is attack. A defence-type bonus on the attacking region is not
 		// counted here.
-		int num8 = pAttackRegion.mpFaction.mnTempAttack + ((pAttackRegion.meBonusRegion == ERegionBonus.RB_Attack) ? pAttackRegion.mnBonusAmount : 0);
+		int num8 = pAttackRegion.mpFaction.mnTempAttack + ((pAttackRegion.meBonusRegion == ERegionBonus.RB_Attack) ? (int)pAttackRegion.mnBonusAmount : 0);
 		// Only a defence-type region bonus adds to the defender's figure, on top of the faction's
 		// temporary defence.
-		int num9 = pDefenceRegion.mpFaction.mnTempDefence + ((pDefenceRegion.meBonusRegion == ERegionBonus.RB_Defence) ? pDefenceRegion.mnBonusAmount : 0);
+		int num9 = pDefenceRegion.mpFaction.mnTempDefence + ((pDefenceRegion.meBonusRegion == ERegionBonus.RB_Defence) ? (int)pDefenceRegion.mnBonusAmount : 0);
 		// Zero and positive values get a "+" prefix, so 0 shows as "+0". Negative values keep
 		// their own "-".
 		mpAttackBonusNumber.text = ((num8 >= 0) ? ("+" + num8) : num8.ToString());

@@ -44,12 +44,11 @@ public class CConfirmPanel : CGameScreen
 								switch(pGame.meBudgetState)
 								{
 									case EBudgetState.BS_Intel:
-										// In story mode the game object is cast to the tutorial
-										// type; this relies on story mode always running a
-										// CGameStoryTutorial.
+										// In the tutorial the game object is cast to the tutorial
+										// type.
 										pGame.ModeIntellegence();
 										
-										if (CGameManager.meGameMode == EGameMode.GM_Story)
+										if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
 										{
 											CGameStoryTutorial pTutorialGame = (CGameStoryTutorial)CGameManager.mpGame;
 											if(pTutorialGame.onIntel != null)
@@ -89,9 +88,9 @@ public class CConfirmPanel : CGameScreen
 								break;
 						}
                         CGameManager.mpGame.UIScreen.SetEndPhaseButtonState(true);
-                        // Story mode re-disables the end phase button set just above, so the
+                        // The tutorial re-disables the end phase button set just above, so the
                         // tutorial decides when the phase can end.
-                        if (CGameManager.meGameMode == EGameMode.GM_Story)
+                        if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
                             CGameManager.mpGame.UIScreen.SetEndPhaseButtonState(false);
 
                         CUIManager.HideOverlay("Confirm", 0.2f);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Troop deployment overlay with plus, minus and confirm buttons. In story mode it also drives
+/// Troop deployment overlay with plus, minus and confirm buttons. In the tutorial it also drives
 /// tutorial highlights and holds back confirmation until each step's goal is met.
 /// </summary>
 public class CDeployPanel : CGameScreen
@@ -35,7 +35,7 @@ public class CDeployPanel : CGameScreen
         	mpMinusButton.disabled = false;
 		}
 		
-        if (CGameManager.meGameMode == EGameMode.GM_Story)
+        if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
         {
             CGameStoryTutorial pGameStory = (CGameStoryTutorial)CGameManager.mpGame;
             // In these tutorial steps confirm stays locked and the collision mask blocks other
@@ -69,7 +69,7 @@ public class CDeployPanel : CGameScreen
                         CSoundManager.PlaySFX(ESFX.SFX_Increase, false); // Play sound effect
                         pGame.DeployAdd();
 
-                        if (CGameManager.meGameMode == EGameMode.GM_Story)
+                        if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
                         {
                             CGameStoryTutorial pGameStory = (CGameStoryTutorial)CGameManager.mpGame;
                             if(pGameStory.mpTutorialHandler.CurrentTutorial == ETutorialID.ETutorial6)
@@ -142,9 +142,9 @@ public class CDeployPanel : CGameScreen
                         CGameManager.mpGame.UIScreen.SetEndPhaseButtonState(true);
                         CUIManager.HideOverlay("Deploy", 0.2f);
 
-                        if (CGameManager.meGameMode == EGameMode.GM_Story)
+                        if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
                         {
-                            // Story mode closes the overlay but keeps the end phase disabled; the
+                            // The tutorial closes the overlay but keeps the end phase disabled; the
                             // tutorial callbacks advance instead.
                             CGameManager.mpGame.UIScreen.SetEndPhaseButtonState(false);
 
@@ -220,7 +220,7 @@ public class CDeployPanel : CGameScreen
                         }
                         else
                         {
-                            // Outside story mode confirm commits the deployment directly.
+                            // Outside the tutorial confirm commits the deployment directly.
                             pGame.DeployConfirm();
                         }
 
@@ -234,7 +234,7 @@ public class CDeployPanel : CGameScreen
     #endregion
 
     /// <summary>
-    /// Syncs the plus and minus buttons, and the story-mode highlights, with whether a troop can be
+    /// Syncs the plus and minus buttons, and the tutorial highlights, with whether a troop can be
     /// added or removed.
     /// </summary>
     public void UpdateButtonStates()
@@ -247,7 +247,7 @@ public class CDeployPanel : CGameScreen
         {
             mpPlusButton.disabled = false;
 
-            if (CGameManager.meGameMode == EGameMode.GM_Story)
+            if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
             {
                 CGameStoryTutorial pGameStory = (CGameStoryTutorial)(pGame);
                 pGameStory.mpTutorialHandler.mpTutorialPanel.mpAddTroopsHighlight.SetActiveRecursively(true);
@@ -257,7 +257,7 @@ public class CDeployPanel : CGameScreen
         {
             mpPlusButton.disabled = true;
 
-            if (CGameManager.meGameMode == EGameMode.GM_Story)
+            if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
             {
                 CGameStoryTutorial pGameStory = (CGameStoryTutorial)(pGame);
                 pGameStory.mpTutorialHandler.mpTutorialPanel.mpAddTroopsHighlight.SetActiveRecursively(false);
@@ -268,7 +268,7 @@ public class CDeployPanel : CGameScreen
         {
             mpMinusButton.disabled = false;
 
-            if (CGameManager.meGameMode == EGameMode.GM_Story)
+            if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
             {
                 CGameStoryTutorial pGameStory = (CGameStoryTutorial)(pGame);
                 pGameStory.mpTutorialHandler.mpTutorialPanel.mpRemoveTroopsHighlight.SetActiveRecursively(true);
@@ -278,7 +278,7 @@ public class CDeployPanel : CGameScreen
         {
             mpMinusButton.disabled = true;
 
-            if (CGameManager.meGameMode == EGameMode.GM_Story)
+            if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
             {
                 CGameStoryTutorial pGameStory = (CGameStoryTutorial)(pGame);
                 pGameStory.mpTutorialHandler.mpTutorialPanel.mpRemoveTroopsHighlight.SetActiveRecursively(false);

@@ -146,7 +146,7 @@ public class CEventInfo : CGameScreen
             mpFluxSprite.alpha = 0;
             // With neither a mission nor effects there is nothing to show, so the overlay hides
             // itself.
-            CUIManager.HideOverlay("EventInfoPanel", -1);
+            CUIManager.HideOverlay("EventInfo", -1);
         }
     }
 

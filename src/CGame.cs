@@ -30,7 +30,7 @@ public class CGame
 	public CFaction							mpCurrentFaction;
 	protected int							mnCurrentFaction;
 	protected List<CFaction>				mlFactions = new List<CFaction>();
-	protected List<CFaction>				mlTurnFactions = new List<CFaction>();
+	protected List<CFaction>				mlActiveFactions = new List<CFaction>();
 
 	protected int							mnAttacks;
 	protected int							mnTurn;
@@ -371,7 +371,7 @@ public class CGame
 	{
         // The single-player camera is offset sideways while multiplayer returns to the exact
         // origin.
-        if (CGameManager.meGameMode == EGameMode.GM_Multi)
+        if (CGameManager.meGameMode == EGameMode.GM_Multiplayer)
         {
             CUIManager.TrackCameraToOrigin();
         }

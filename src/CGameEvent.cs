@@ -139,7 +139,7 @@ public class CGameEvent : CGame
         base.Initialise();
 
         GameObject package = Resources.Load("Prefabs/Gameplay") as GameObject;
-        mpMap = Instantiate(package) as GameObject;
+        mpMap = Object.Instantiate(package) as GameObject;
         mpMap.transform.parent = GameObject.Find("UI Root (2D)").transform;
         mpMap.transform.localScale = Vector3.one;
         // The large z pushes the map behind the other UI in the "UI Root (2D)" hierarchy.
@@ -180,7 +180,7 @@ public class CGameEvent : CGame
 
         // Every CRegion in the scene takes part. The later divisions by mlRegions.Count assume the
         // scene has at least one.
-        this.mlRegions = new List<CRegion>((CRegion[])FindObjectsOfType(typeof(CRegion)));
+        this.mlRegions = new List<CRegion>((CRegion[])Object.FindObjectsOfType(typeof(CRegion)));
 
 
         // CreateFaction sets cash to 0, so the starting cash has to be set after it.
@@ -1596,7 +1596,7 @@ public class CGameEvent : CGame
 
         // The regions already tagged with this faction type in the scene become its region list.
         // Initialise then assigns regions through SetInitialFaction.
-        List<CRegion> regionList = new List<CRegion>((CRegion[])FindObjectsOfType(typeof(CRegion)));
+        List<CRegion> regionList = new List<CRegion>((CRegion[])Object.FindObjectsOfType(typeof(CRegion)));
         regionList = regionList.FindAll(delegate(CRegion r) { return r.mpFaction != null && r.mpFaction.meFaction == eFaction; });
 
         faction.SetFactionRegions(regionList);
@@ -1701,7 +1701,7 @@ public class CGameEvent : CGame
                 CRegion pRegion = mlMissionRegions[0];
 
                 GameObject res = Resources.Load("Prefabs/EffectIcon") as GameObject;
-                GameObject obj = Instantiate(res) as GameObject;
+                GameObject obj = Object.Instantiate(res) as GameObject;
                 // The prefab's own local offset is read before reparenting and restored
                 // afterwards, so the icon sits at that offset from the troop marker.
                 Vector3 localPos = obj.transform.localPosition;

@@ -1387,8 +1387,8 @@ public class CGameMultiplayer : CGame
 			}
 		
 			// Set highlighted regions
-			List<CRegion> activeRegions = mlRegions.FindAll(r => r.RegionFOW);
-			SetActiveRegions(activeRegions);
+			List<CRegion> fogRegions = mlRegions.FindAll(r => r.RegionFOW);
+			SetActiveRegions(fogRegions);
         	break;              
 			
         default:

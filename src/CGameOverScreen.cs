@@ -1,5 +1,4 @@
 using UnityEngine;
-using ScionEngine;
 
 /// <summary>
 /// End screen showing one of four win or lose sprites for the police or cartel side, with matching

@@ -376,9 +376,9 @@ public class CGameSkirmish : CGameEvent
                                     CGameManager.mbStoryComplete = true;
                                     return;
                                 }
-                                // Removing the beaten faction from az shrinks the list that
+                                // Removing the beaten faction from mlActiveFactions shrinks the list that
                                 // NextFaction indexes with mnCurrentFaction.
-                                az.Remove(cFactionB);
+                                mlActiveFactions.Remove(cFactionB);
                             }
                         }
                         
@@ -1314,9 +1314,9 @@ public class CGameSkirmish : CGameEvent
     
     private CFaction GetFactionFromType (EFaction eFaction)
     {
-        for (int i = 0; i < az.Count; i++) {
-            if (az [i].meFaction == eFaction)
-                return az [i];
+        for (int i = 0; i < mlActiveFactions.Count; i++) {
+            if (mlActiveFactions [i].meFaction == eFaction)
+                return mlActiveFactions [i];
         }
         return null;
     }
@@ -1332,18 +1332,18 @@ public class CGameSkirmish : CGameEvent
         DeleteLines ();
 
         mnCurrentFaction ++;
-        // Going past the last faction in az starts a new round and raises the turn count. Objects
-        // in ba are destroyed once per round.
-        if (mnCurrentFaction >= az.Count) {
+        // Going past the last faction in mlActiveFactions starts a new round and raises the turn count. Objects
+        // in mlMissionIcons are destroyed once per round.
+        if (mnCurrentFaction >= mlActiveFactions.Count) {
             mnCurrentFaction = 0;
             mnTurn ++;
             Debug.Log ("Turn: " + mnTurn);
-            foreach (GameObject go in ba) {
+            foreach (GameObject go in mlMissionIcons) {
                 GameObject.DestroyImmediate (go);
             }
         }
         
-        mpCurrentFaction = az [mnCurrentFaction];
+        mpCurrentFaction = mlActiveFactions [mnCurrentFaction];
 
         // if faction miss a turn, go to next
         bool bMiss = mpCurrentFaction.mbMissTurn;
@@ -1401,7 +1401,7 @@ public class CGameSkirmish : CGameEvent
                 mbNewTurn = false;
                 pUIScreen.SetPhaseTitle ("Cartel Turn");
                 CUIManager.ShowOverlay ("PhaseInfo", 0.0f);
-                CUIManager.GetOverlay ("PhaseInfo").GetComponent<CPhaseInfoPanel> ().SetPhaseDisplay (false, true);
+                CUIManager.GetOverlay ("PhaseInfo").GetComponent<CPhaseInfoPanel> ().SetPhaseDisplay (false, true, EFaction.F_None);
                 ChangeGameState (EGameState.GS_SupportIntro);
             } else {
                 ChangeGameState (EGameState.GS_Budget);
@@ -1421,12 +1421,12 @@ public class CGameSkirmish : CGameEvent
             faction = mlDeactiveFactions [NGUITools.RandomRange (0, mlDeactiveFactions.Count - 1)];
             mlDeactiveFactions.Remove (faction);
 
-            az.Add (faction);
+            mlActiveFactions.Add (faction);
             mbNewFaction = true;
         } else {
-            // The upper bound is az.Count - 1. This matches RandomRange being inclusive, as in the
+            // The upper bound is mlActiveFactions.Count - 1. This matches RandomRange being inclusive, as in the
             // event pick at the same bound.
-            faction = az [NGUITools.RandomRange (1, az.Count - 1)];
+            faction = mlActiveFactions [NGUITools.RandomRange (1, mlActiveFactions.Count - 1)];
         }
         
         region.SetNewFaction (faction);

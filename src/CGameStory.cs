@@ -823,10 +823,10 @@ public class CGameStory : CGameEvent {
                 AttackRegion = null;
             }
 
-            List<CRegion> list = mlRegions.FindAll(delegate(CRegion r) {
+            List<CRegion> fogRegions = mlRegions.FindAll(delegate(CRegion r) {
                 return r.RegionFOW;
             });
-            SetActiveRegions(list);
+            SetActiveRegions(fogRegions);
             break;
         default:
             ClearSelection();

@@ -1,0 +1,5 @@
+public enum ETokenType
+{
+	EAttackToken,
+	EDefenceToken
+}
