@@ -167,6 +167,18 @@ public static class Host
 			}
 
 			string sChildPath = sPath + "/" + pChild.name;
+			CRegion pRegion = (CRegion)pChild.gameObject.GetComponent("CRegion");
+
+			// A region is one line: who holds it (its colour) and its troops, "?" under fog.
+			if (pRegion != null)
+			{
+				Color pHeld = pRegion.mpSpriteColour.color;
+				UILabel pTroops = pRegion.mpTroop.transform.FindChild("Region-TroopNumber").GetComponent<UILabel>();
+				pText.AppendLine(string.Format(CultureInfo.InvariantCulture, "  region {0}: colour {1:0.00} {2:0.00} {3:0.00} troops {4}",
+					pRegion.name, pHeld.r, pHeld.g, pHeld.b, pTroops.alpha > 0.0f ? pTroops.text : "?"));
+				continue;
+			}
+
 			UILabel pLabel = (UILabel)pChild.gameObject.GetComponent(typeof(UILabel));
 			UISprite pSprite = (UISprite)pChild.gameObject.GetComponent(typeof(UISprite));
 
