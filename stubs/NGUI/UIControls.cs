@@ -80,6 +80,12 @@ public class UISlider : MonoBehaviour
 			if (onValueChange != null) onValueChange(val);
 		}
 	}
+
+	// As NGUI's Start, the first frame sends the current value even when it is unchanged.
+	void Start()
+	{
+		if (onValueChange != null) onValueChange(mValue);
+	}
 }
 
 public class UISpriteAnimation : MonoBehaviour
