@@ -160,9 +160,12 @@ public static class CUIManager
 	{
 		GameObject pOverlay = GetOverlay(sName);
 
-		if (pOverlay != null)
+		// A fresh show wakes the whole panel, children its code hid included (the battle's tokens
+		// are hidden at each battle's end and only the unused ones are hidden again at the next);
+		// showing an open overlay again changes nothing.
+		if (pOverlay != null && !pOverlay.active)
 		{
-			pOverlay.active = true;
+			pOverlay.SetActiveRecursively(true);
 		}
 	}
 
