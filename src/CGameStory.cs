@@ -1031,6 +1031,7 @@ public class CGameStory : CGameEvent {
                         CUIManager.ShowOverlay("Election", -1.0f);
                         CElectionPanel panel = CUIManager.GetOverlay("Election").GetComponent<CElectionPanel>();
                         panel.StartElection(mnElectionNum++);
+                        mpCurrentEvent = null;
                         mpCurrentMission = null;
                         mpCurrentEffect = null;
                         return;
