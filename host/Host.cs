@@ -34,8 +34,14 @@ public static class Host
 	/// </summary>
 	public static GameObject Shown(string sScreen)
 	{
-		GameObject pScreen = CUIManager.GetScreen(sScreen) ?? CUIManager.GetOverlay(sScreen);
-		return pScreen != null && pScreen.active ? pScreen : null;
+		GameObject pScreen = CUIManager.GetScreen(sScreen);
+
+		if (pScreen == null)
+		{
+			return CUIManager.IsActiveOverlay(sScreen) ? CUIManager.GetOverlay(sScreen) : null;
+		}
+
+		return pScreen.active ? pScreen : null;
 	}
 
 	/// <summary>
@@ -144,9 +150,13 @@ public static class Host
 			{
 				pText.AppendLine("screen " + sName);
 			}
-			else
+			else if (CUIManager.IsActiveOverlay(sName.Substring(0, sName.Length - "Panel".Length)))
 			{
 				pText.AppendLine("overlay " + sName.Substring(0, sName.Length - "Panel".Length));
+			}
+			else
+			{
+				continue;
 			}
 
 			ShowWidgets(pChild.transform, "", pText);

@@ -16,6 +16,7 @@ public static class CUIManager
 	static Dictionary<string, GameObject> mpScreens;
 	static Dictionary<string, GameObject> mpOverlays;
 	static GameObject mpActiveScreen;
+	static List<GameObject> mlOpenOverlays;
 
 	public static void Initialise()
 	{
@@ -27,6 +28,7 @@ public static class CUIManager
 
 		mpScreens = new Dictionary<string, GameObject>();
 		mpOverlays = new Dictionary<string, GameObject>();
+		mlOpenOverlays = new List<GameObject>();
 
 		// The splash is the first screen and names no other.
 		AddScreen<CGTNScreen>(mpScreens, "Splash", "Splash");
@@ -163,8 +165,9 @@ public static class CUIManager
 		// A fresh show wakes the whole panel, children its code hid included (the battle's tokens
 		// are hidden at each battle's end and only the unused ones are hidden again at the next);
 		// showing an open overlay again changes nothing.
-		if (pOverlay != null && !pOverlay.active)
+		if (pOverlay != null && !mlOpenOverlays.Contains(pOverlay))
 		{
+			mlOpenOverlays.Add(pOverlay);
 			pOverlay.SetActiveRecursively(true);
 		}
 	}
@@ -173,24 +176,26 @@ public static class CUIManager
 	{
 		GameObject pOverlay = GetOverlay(sName);
 
-		if (pOverlay != null)
+		// The whole panel goes, so a panel that switches only its own object back on (the battle
+		// panel does) stays out of sight until it is shown again.
+		if (mlOpenOverlays.Remove(pOverlay))
 		{
-			pOverlay.active = false;
+			pOverlay.SetActiveRecursively(false);
 		}
 	}
 
 	public static void HideAllOverlays()
 	{
-		foreach (GameObject pOverlay in mpOverlays.Values)
+		foreach (GameObject pOverlay in mlOpenOverlays)
 		{
-			pOverlay.active = false;
+			pOverlay.SetActiveRecursively(false);
 		}
+		mlOpenOverlays.Clear();
 	}
 
 	public static bool IsActiveOverlay(string sName)
 	{
-		GameObject pOverlay = GetOverlay(sName);
-		return pOverlay != null && pOverlay.active;
+		return mlOpenOverlays.Contains(GetOverlay(sName));
 	}
 
 	/// <summary>
