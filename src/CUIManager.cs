@@ -78,6 +78,8 @@ public static class CUIManager
 		foreach (GameObject pOverlay in mpOverlays.Values)
 		{
 			pOverlay.GetComponent<CGameScreen>().Initialise();
+			// Overlays start hidden whole, as the scene holds them.
+			pOverlay.SetActiveRecursively(false);
 		}
 
 		SetActiveScreen("Splash");

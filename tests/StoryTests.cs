@@ -456,6 +456,8 @@ public class StoryTests
 		Host.Wait(2.0f);
 		Assert.Equal(EGameState.GS_BudgetReport, pGame.meGameState);
 		Assert.Contains("UI_Title_Text: Support Phase", Host.Show());
+		// The battle panel switches its own object on at the turn's start; it stays out of sight.
+		Assert.False(CUIManager.GetOverlay("Battle").transform.FindChild("Anchor - Bottom Right").gameObject.active);
 	}
 
 	static int CartelTroops()
