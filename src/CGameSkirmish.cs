@@ -956,7 +956,9 @@ public class CGameSkirmish : CGameEvent
                                 // the next region can be skipped.
                                 if (region.mnTroops <= 0) {
                                     removedRegions++;
-                                    RegionNewFaction (region);
+                                    if (!RegionNewFaction (region)) {
+                                        return;
+                                    }
                                     pRegionName = region.name;
                                 }                                
                             }
@@ -1411,7 +1413,7 @@ public class CGameSkirmish : CGameEvent
         pUIScreen.SetPhaseLogo (mpCurrentFaction.meFaction);
     }
     
-    private void RegionNewFaction (CRegion region)
+    private bool RegionNewFaction (CRegion region)
     {        
         CFaction faction;
         // A region lost to corruption first brings an inactive faction back into the game. When
@@ -1438,8 +1440,9 @@ public class CGameSkirmish : CGameEvent
             CGameManager.ExitGame ();
             CUIManager.SetActiveScreen ("GameOver", 0, 0, false, true);
             CUIManager.GetScreen ("GameOver").GetComponent<CGameOverScreen> ().SetSkirmishEndgame (false);
-            return;
+            return false;
         }
+        return true;
     }
     
     #endregion
