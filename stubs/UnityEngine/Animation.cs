@@ -19,8 +19,6 @@ namespace UnityEngine
 		public float length = 1f;
 		internal List<AnimationEvent> eventList = new List<AnimationEvent>();
 
-		public AnimationEvent[] events { get { return eventList.ToArray(); } }
-
 		public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
 	}
 
@@ -39,8 +37,6 @@ namespace UnityEngine
 		float mTime;
 		List<AnimationEvent> mFired = new List<AnimationEvent>();
 		bool mPlaying;
-
-		public bool isPlaying { get { return mPlaying; } }
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
@@ -70,11 +66,6 @@ namespace UnityEngine
 		public void Rewind(string name)
 		{
 			if (mCurrent != null && mCurrent == GetClip(name)) { mTime = 0f; mFired.Clear(); }
-		}
-
-		public void Stop()
-		{
-			mPlaying = false;
 		}
 
 		bool Begin(AnimationClip pClip)

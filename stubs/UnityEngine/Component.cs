@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour, and for its script
-// messages (Awake, OnEnable, Start, Update, OnDisable, OnDestroy, SendMessage) found by name.
+// messages (Awake, OnEnable, Start, Update, OnDisable, SendMessage) found by name.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -22,15 +22,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() where T : Component { return attachedTo.GetComponent<T>(); }
-
-		public Component GetComponent(Type type) { return attachedTo.GetComponent(type); }
-
-		public Component GetComponent(string type) { return attachedTo.GetComponent(type); }
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			attachedTo.SendMessage(methodName, value, options);
-		}
 
 		internal virtual bool EnabledFlag { get { return true; } }
 
@@ -69,7 +60,6 @@ namespace UnityEngine
 				enabledActive = false;
 				Messages.Send(this, "OnDisable");
 			}
-			if (awoken) Messages.Send(this, "OnDestroy");
 			destroyed = true;
 			attachedTo.components.Remove(this);
 		}

@@ -32,8 +32,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return this; } }
 
-		public bool activeSelf { get { return activeSelfFlag; } }
-
 		public bool activeInHierarchy
 		{
 			get
@@ -54,11 +52,6 @@ namespace UnityEngine
 				activeSelfFlag = value;
 				SyncTree();
 			}
-		}
-
-		public void SetActive(bool value)
-		{
-			active = value;
 		}
 
 		/// <summary>Sets the own active flag of this object and of every descendant.</summary>
@@ -195,13 +188,7 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		// The subtree goes: OnDisable for running components, OnDestroy for awoken ones, then it is
-		// detached from its parent.
+		// The subtree goes: OnDisable for running components, then it is detached from its parent.
 		internal void DestroyTree()
 		{
 			List<GameObject> lTree = new List<GameObject>();
@@ -214,7 +201,6 @@ namespace UnityEngine
 				foreach (Component c in g.components.ToList())
 				{
 					if (c.destroyed) continue;
-					if (c.awoken) Messages.Send(c, "OnDestroy");
 					c.destroyed = true;
 				}
 				g.destroyed = true;

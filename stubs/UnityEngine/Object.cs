@@ -83,12 +83,6 @@ namespace UnityEngine
 			return TypedArray(type, lFound);
 		}
 
-		public static Object FindObjectOfType(Type type)
-		{
-			Object[] lFound = FindObjectsOfType(type);
-			return lFound.Length > 0 ? lFound[0] : null;
-		}
-
 		internal static Object[] TypedArray(Type type, List<Object> items)
 		{
 			Object[] lArray = (Object[])Array.CreateInstance(type, items.Count);

@@ -9,9 +9,6 @@ namespace UnityEngine
 	{
 		/// <summary>The host's frame time, set by StandIn.Frame.</summary>
 		public static float deltaTime { get; internal set; }
-
-		/// <summary>The sum of the frame times so far.</summary>
-		public static float time { get; internal set; }
 	}
 
 	public static class Input
@@ -54,13 +51,12 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 	}
 
 	public enum RuntimePlatform
 	{
-		OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer
+		OSXPlayer, IPhonePlayer, Android, LinuxPlayer
 	}
 
 	public static class Application

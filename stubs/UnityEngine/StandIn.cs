@@ -36,7 +36,6 @@ namespace UnityEngine
 		public static void Frame(float deltaTime)
 		{
 			Time.deltaTime = deltaTime;
-			Time.time += deltaTime;
 			Objects.RemoveAll(o => o.destroyed);
 			Components.RemoveAll(c => c.destroyed);
 			List<Component> lSnapshot = Components.Where(c => c is Behaviour && c.enabledActive && Messages.HasFrameMessages(c.GetType())).ToList();
@@ -89,7 +88,6 @@ namespace UnityEngine
 			Pressed = null;
 			QuitRequested = false;
 			Time.deltaTime = 0f;
-			Time.time = 0f;
 		}
 	}
 }

@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine's Transform: parent and ordered children, positions (world =
 // parent's position + localPosition, scale and rotation not applied) and FindChild, which makes a
 // missing child as a blank object (the prefab that held it is not shipped).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class Transform : Component, IEnumerable
+	public sealed class Transform : Component
 	{
 		internal Transform parentRaw;
 		internal List<Transform> ChildList = new List<Transform>();
@@ -50,11 +49,6 @@ namespace UnityEngine
 		public int childCount { get { return ChildList.Count; } }
 
 		public Transform GetChild(int index) { return ChildList[index]; }
-
-		/// <summary>The children, in order (a copy, safe to change the tree while walking).</summary>
-		public IEnumerable<Transform> Children { get { return ChildList.ToArray(); } }
-
-		public IEnumerator GetEnumerator() { return ChildList.ToArray().GetEnumerator(); }
 
 		/// <summary>
 		/// Walks "a/b/c", each segment a direct child by name; a missing one is made as a blank child
