@@ -131,6 +131,18 @@ public static class Host
 		StringBuilder pText = new StringBuilder();
 		Transform pRoot = GameObject.Find("UI Root (2D)").transform;
 
+		// Looked up among the widgets there are: GetComponent would make a blank one on each object.
+		mpLabels = new Dictionary<GameObject, UILabel>();
+		mpSprites = new Dictionary<GameObject, UISprite>();
+		foreach (UILabel pLabel in (UILabel[])UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
+		{
+			mpLabels[pLabel.gameObject] = pLabel;
+		}
+		foreach (UISprite pSprite in (UISprite[])UnityEngine.Object.FindObjectsOfType(typeof(UISprite)))
+		{
+			mpSprites[pSprite.gameObject] = pSprite;
+		}
+
 		for (int i = 0; i < pRoot.childCount; i++)
 		{
 			GameObject pChild = pRoot.GetChild(i).gameObject;
@@ -165,6 +177,9 @@ public static class Host
 		return pText.ToString();
 	}
 
+	static Dictionary<GameObject, UILabel> mpLabels;
+	static Dictionary<GameObject, UISprite> mpSprites;
+
 	static void ShowWidgets(Transform pParent, string sPath, StringBuilder pText)
 	{
 		for (int i = 0; i < pParent.childCount; i++)
@@ -189,8 +204,10 @@ public static class Host
 				continue;
 			}
 
-			UILabel pLabel = (UILabel)pChild.gameObject.GetComponent(typeof(UILabel));
-			UISprite pSprite = (UISprite)pChild.gameObject.GetComponent(typeof(UISprite));
+			UILabel pLabel;
+			UISprite pSprite;
+			mpLabels.TryGetValue(pChild.gameObject, out pLabel);
+			mpSprites.TryGetValue(pChild.gameObject, out pSprite);
 
 			if (pLabel != null && pLabel.alpha > 0.0f && !string.IsNullOrEmpty(pLabel.text))
 			{

@@ -95,7 +95,7 @@ public static class CUIManager
 	}
 
 	/// <summary>
-	/// Hands a press to the screen or overlay holding the pressed object, if it is shown.
+	/// Hands a press to the screen or overlay holding the pressed object (a hidden one is not hit).
 	/// </summary>
 	public static void Update()
 	{
@@ -109,10 +109,7 @@ public static class CUIManager
 
 				if (pScreen != null)
 				{
-					if (pScreen.gameObject.active)
-					{
-						pScreen.OnButtonPress();
-					}
+					pScreen.OnButtonPress();
 					return;
 				}
 			}

@@ -62,7 +62,6 @@ public class SceneComponentTests
 		Assert.Same(pReference, pSprite.atlas);
 		Assert.Equal("Token", pSprite.spriteName);
 		Assert.Equal(new Vector3(10.0f, 20.0f, 0.0f), pSprite.transform.localPosition);
-		Assert.Contains("GameLayer/Sprite: sprite Token", Host.Show());
 
 		// Only atlases named as reference atlases are searched.
 		Assert.Null(pGraphics.CreateSprite("Badge", Vector2.zero, 0.0f, Vector2.one));

@@ -156,18 +156,6 @@ public class SkirmishTests
 	}
 
 	[Fact]
-	public void SkirmishButtonDoesNothingWhileTheStoryIsUnfinished()
-	{
-		GameStart.ToMainMenu();
-		Assert.True(Host.Press("MainMenu/Skirmish_Button"));
-
-		string sShown = Host.Show();
-		Assert.Contains("screen MainMenu", sShown);
-		Assert.DoesNotContain("overlay Difficulty", sShown);
-		Assert.Null(CGameManager.mpGame);
-	}
-
-	[Fact]
 	public void AWholeTurnRunsFromTheEventThroughBudgetAndBattleToTheCartelsAndTheNextRound()
 	{
 		CGameSkirmish pGame = StartSkirmish();

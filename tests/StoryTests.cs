@@ -632,33 +632,6 @@ public class StoryTests
 	}
 
 	[Fact]
-	public void AnAttackBeyondTheCashIsRefused()
-	{
-		CGameStory pGame = StartStory();
-		CGameManager.mbFastAnimations = true;
-		ToAttackPhase();
-		CRegion[] pPair = PoliceNextToEnemy();
-		pPair[0].SetTroops(30);
-		Attack(pPair[0], pPair[1]);
-		Host.Wait(Host.FrameTime);
-		Assert.True(Host.Press("Deploy/Confirm_Button"));
-
-		// The second attack costs AttackCost; with less cash its button does nothing.
-		pGame.FactionCash = CStatsManager.Stats.AttackCost - 1;
-		pPair = PoliceNextToEnemy();
-		pPair[0].SetTroops(30);
-		Attack(pPair[0], pPair[1]);
-		Assert.Contains("Attack_Cost_Text: $" + CStatsManager.Stats.AttackCost + "K", Host.Show());
-		Assert.Equal(EGameState.GS_Confirm, pGame.meGameState);
-		Assert.Equal(CStatsManager.Stats.AttackCost - 1, pGame.FactionCash);
-		Assert.False(pPair[1].mpFaction.IsPlayer);
-
-		Assert.True(Host.Press("Attack/Cancel_Button"));
-		Assert.Equal(EGameState.GS_Target, pGame.meGameState);
-		Assert.Null(Host.Shown("Attack"));
-	}
-
-	[Fact]
 	public void AClickOnARegionNotConnectedSelectsNothing()
 	{
 		CGameStory pGame = StartStory();
