@@ -1,6 +1,5 @@
 // Stand-in for NGUI's NGUITools helpers and its Localization component.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class NGUITools
@@ -33,25 +32,30 @@ public static class NGUITools
 	/// <summary> The T already on go, or null (never adds one). </summary>
 	internal static T FindOn<T>(GameObject go) where T : Component
 	{
-		foreach (T c in (T[])UnityEngine.Object.FindObjectsOfType(typeof(T)))
-			if (c.gameObject == go) return c;
+		foreach (Component c in go.components)
+			if (c is T) return (T)c;
 		return null;
 	}
 
-	/// <summary> The T on go, else the first T on an active object below it, or null (never adds one). </summary>
+	/// <summary>
+	/// The T on go, else the first T met walking its active children depth first, or null (never
+	/// adds one).
+	/// </summary>
 	internal static T FindInChildren<T>(GameObject go) where T : Component
 	{
-		T[] all = (T[])UnityEngine.Object.FindObjectsOfType(typeof(T));
-		foreach (T c in all)
-			if (c.gameObject == go) return c;
-		foreach (T c in all)
-			for (Transform t = c.transform.parent; t != null; t = t.parent)
-				if (t == go.transform) return c;
+		T lFound = FindOn<T>(go);
+		if (lFound != null) return lFound;
+		foreach (Transform t in go.transform.ChildList)
+		{
+			if (!t.gameObject.activeSelfFlag) continue;
+			lFound = FindInChildren<T>(t.gameObject);
+			if (lFound != null) return lFound;
+		}
 		return null;
 	}
 }
 
-/// <summary> Holds the language files; choosing a language loads that file's "key = value" lines. </summary>
+/// <summary> Holds the language files and the name of the chosen language. </summary>
 public class Localization : MonoBehaviour
 {
 	static Localization mInstance;
@@ -72,7 +76,6 @@ public class Localization : MonoBehaviour
 
 	public TextAsset[] languages;
 	string mLanguage;
-	readonly Dictionary<string, string> mDictionary = new Dictionary<string, string>();
 
 	void Awake()
 	{
@@ -88,24 +91,6 @@ public class Localization : MonoBehaviour
 				currentLanguage = languages[0].name;
 			return mLanguage;
 		}
-		set
-		{
-			if (mLanguage == value) return;
-			mLanguage = value;
-			mDictionary.Clear();
-			if (string.IsNullOrEmpty(value) || languages == null) return;
-			foreach (TextAsset asset in languages)
-			{
-				if (asset == null || asset.name != value) continue;
-				foreach (string raw in asset.text.Split('\n'))
-				{
-					string line = raw.Trim();
-					int eq = line.IndexOf('=');
-					if (line.Length == 0 || line.StartsWith("//") || eq < 0) continue;
-					mDictionary[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim().Replace("\\n", "\n");
-				}
-				return;
-			}
-		}
+		set { mLanguage = value; }
 	}
 }

@@ -17,9 +17,14 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length = 1f;
-		internal List<AnimationEvent> eventList = new List<AnimationEvent>();
+		internal List<AnimationEvent> eventList = new List<AnimationEvent>();   // by time, equal times in order added
 
-		public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
+		public void AddEvent(AnimationEvent evt)
+		{
+			int i = eventList.Count;
+			while (i > 0 && eventList[i - 1].time > evt.time) i--;
+			eventList.Insert(i, evt);
+		}
 	}
 
 	/// <summary>
@@ -92,7 +97,8 @@ namespace UnityEngine
 			mTime += Time.deltaTime;
 			AnimationClip lClip = mCurrent;
 			bool lEnd = mTime >= lClip.length;
-			foreach (AnimationEvent e in lClip.eventList.OrderBy(x => x.time).ToList())
+			// A copy: a handler may add events to the clip.
+			foreach (AnimationEvent e in lClip.eventList.ToList())
 			{
 				if (mFired.Contains(e) || e.time > mTime) continue;
 				mFired.Add(e);

@@ -32,7 +32,8 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return this; } }
 
-		public bool activeInHierarchy
+		/// <summary>Get: active in hierarchy. Set: this object's own flag, so the subtree switches.</summary>
+		public bool active
 		{
 			get
 			{
@@ -40,12 +41,6 @@ namespace UnityEngine
 					if (g.destroyed || !g.activeSelfFlag) return false;
 				return true;
 			}
-		}
-
-		/// <summary>Get: active in hierarchy. Set: this object's own flag, so the subtree switches.</summary>
-		public bool active
-		{
-			get { return activeInHierarchy; }
 			set
 			{
 				if (activeSelfFlag == value) return;
@@ -107,7 +102,7 @@ namespace UnityEngine
 		{
 			if (destroyed) return null;
 			foreach (Component c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+				if (type.IsInstanceOfType(c)) return c;
 			return MadeOnLookup(type) ? AddComponentInternal(type, true) : null;
 		}
 
@@ -198,11 +193,7 @@ namespace UnityEngine
 					if (c.enabledActive) { c.enabledActive = false; Messages.Send(c, "OnDisable"); }
 			foreach (GameObject g in lTree)
 			{
-				foreach (Component c in g.components.ToList())
-				{
-					if (c.destroyed) continue;
-					c.destroyed = true;
-				}
+				foreach (Component c in g.components) c.destroyed = true;
 				g.destroyed = true;
 			}
 			if (mTransform.parentRaw != null) mTransform.parentRaw.ChildList.Remove(mTransform);

@@ -75,11 +75,7 @@ namespace UnityEngine
 		/// </summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			List<Object> lFound = new List<Object>();
-			if (typeof(GameObject).IsAssignableFrom(type))
-				lFound.AddRange(StandIn.Objects.Where(o => o.IsLive));
-			else
-				lFound.AddRange(StandIn.Components.Where(c => !c.destroyed && type.IsInstanceOfType(c) && c.gameObject.IsLive));
+			List<Object> lFound = new List<Object>(StandIn.Components.Where(c => !c.destroyed && type.IsInstanceOfType(c) && c.gameObject.IsLive));
 			return TypedArray(type, lFound);
 		}
 
@@ -91,19 +87,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Copies a GameObject tree (or a component's GameObject tree, returning the copy's matching
-		/// component) into the scene root as "Name(Clone)"; Awake / OnEnable run for its active parts.
+		/// Copies a GameObject tree (the game only instantiates prefab GameObjects) into the scene
+		/// root as "Name(Clone)"; Awake / OnEnable run for its active parts.
 		/// </summary>
 		public static Object Instantiate(Object original)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject lSource = original as GameObject ?? (original as Component)?.gameObject;
-			if (lSource == null)
-			{
-				Object lCopy = (Object)original.MemberwiseClone();
-				lCopy.name = original.name + "(Clone)";
-				return lCopy;
-			}
+			GameObject lSource = (GameObject)original;
 
 			Dictionary<Object, Object> lMap = new Dictionary<Object, Object>();
 			List<KeyValuePair<Component, Component>> lPairs = new List<KeyValuePair<Component, Component>>();
@@ -119,7 +109,7 @@ namespace UnityEngine
 				if (g != null) g.isAsset = false;
 			}
 			lRoot.SyncTree();
-			return lMap[original];
+			return lRoot;
 		}
 
 		static GameObject CloneTree(GameObject src, GameObject parent, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
@@ -132,16 +122,16 @@ namespace UnityEngine
 			if (parent != null) lCopy.transform.SetParentRaw(parent.transform);
 			lCopy.transform.localPosition = src.transform.localPosition;
 			lCopy.transform.localScale = src.transform.localScale;
-			foreach (Component c in src.components.ToList())
+			foreach (Component c in src.components)
 			{
-				if (c is Transform || c.destroyed) continue;
+				if (c is Transform) continue;
 				Component lNew = lCopy.AddComponentInternal(c.GetType(), false);
 				Behaviour b = c as Behaviour;
 				if (b != null) ((Behaviour)lNew).enabledFlag = b.enabledFlag;
 				map[c] = lNew;
 				pairs.Add(new KeyValuePair<Component, Component>(c, lNew));
 			}
-			foreach (Transform t in src.transform.ChildList.ToList())
+			foreach (Transform t in src.transform.ChildList)
 				CloneTree(t.gameObject, lCopy, map, pairs);
 			return lCopy;
 		}
