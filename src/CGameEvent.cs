@@ -2218,6 +2218,7 @@ public class CGameEvent : CGame
     private void RegionNewFaction(CRegion region)
     {
         CFaction newFaction;
+        CFaction oldFaction = region.mpFaction;
 
         if (mlDeactiveFactions.Count > 0)
         {
@@ -2236,6 +2237,12 @@ public class CGameEvent : CGame
         // The new owner starts the region with 3 extra troops.
         region.AddTroops(3);
 
+        // A cartel left with no regions is out of the game, as after a lost battle.
+        if (!oldFaction.IsPlayer && oldFaction.mlFactionRegions.Count == 0)
+        {
+            mlActiveFactions.Remove(oldFaction);
+            mnCurrentFaction = mlActiveFactions.IndexOf(mpCurrentFaction);
+        }
         
         // The loss check runs on the current faction, so it catches the player losing their last
         // region to an event.

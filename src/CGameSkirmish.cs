@@ -376,9 +376,10 @@ public class CGameSkirmish : CGameEvent
                                     CGameManager.mbStoryComplete = true;
                                     return;
                                 }
-                                // Removing the beaten faction from mlActiveFactions shrinks the list that
-                                // NextFaction indexes with mnCurrentFaction.
+                                // The beaten faction leaves mlActiveFactions; the index is found again so
+                                // NextFaction goes on to the faction after the attacker.
                                 mlActiveFactions.Remove(cFactionB);
+                                mnCurrentFaction = mlActiveFactions.IndexOf(mpCurrentFaction);
                             }
                         }
                         
@@ -929,7 +930,8 @@ public class CGameSkirmish : CGameEvent
         switch (meGameState) {
             case EGameState.GS_BudgetReport:
                 if (mpCurrentFaction.IsPlayer) {    
-                    if (IsMissionComplete(mpCurrentMission)) {
+                    bool missionComplete = IsMissionComplete(mpCurrentMission);
+                    if (missionComplete) {
                         GiveMissionReward(mpCurrentMission.Reward);
                     }              
                     
@@ -985,7 +987,7 @@ public class CGameSkirmish : CGameEvent
                     int missionMoney = 0;
                     string eventObjective = string.Empty;
 
-                    if (mpCurrentMission != null && mpCurrentMission.Reward.RewardType.Equals ("Money")) {
+                    if (missionComplete && mpCurrentMission.Reward.RewardType.Equals ("Money")) {
                         missionMoney += mpCurrentMission.Reward.RewardValue;
                         eventObjective = mpCurrentMission.Reward.Text;
                     }
@@ -1010,7 +1012,7 @@ public class CGameSkirmish : CGameEvent
                     
                     string addText = string.Empty;
                     
-                    if (mpCurrentMission != null && IsMissionComplete (mpCurrentMission)) {
+                    if (missionComplete) {
                         addText = mpCurrentMission.Reward.Text;
                         
                         CFaction cFaction = mlMissionFactions.Count > 0 ? mlMissionFactions[0] : null;                        

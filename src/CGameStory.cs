@@ -401,6 +401,7 @@ public class CGameStory : CGameEvent {
                                     // report can announce it.
                                     mpDestroyedFaction = defender;
                                     mlActiveFactions.Remove(defender);
+                                    mnCurrentFaction = mlActiveFactions.IndexOf(mpCurrentFaction);
                                 }
                             }
                         }
@@ -874,7 +875,8 @@ public class CGameStory : CGameEvent {
         switch(meGameState) {
             case EGameState.GS_BudgetReport:
                 if(mpCurrentFaction.IsPlayer) {
-                    if(IsMissionComplete(mpCurrentMission)) {
+                    bool missionComplete = IsMissionComplete(mpCurrentMission);
+                    if(missionComplete) {
                         GiveMissionReward(mpCurrentMission.Reward);
                     }
 
@@ -933,7 +935,7 @@ public class CGameStory : CGameEvent {
                         eventaddition += mpCurrentEvent.Effects[0].Flux == "-" ? -mpCurrentEvent.Effects[0].Value : mpCurrentEvent.Effects[0].Value;
                     }
 
-                    if(mpCurrentMission != null && mpCurrentMission.Reward.RewardType.Equals("Money")) {
+                    if(missionComplete && mpCurrentMission.Reward.RewardType.Equals("Money")) {
                         addition += mpCurrentMission.Reward.RewardValue;
                         additionTitle = mpCurrentMission.Reward.Text;
                     }
@@ -977,7 +979,7 @@ public class CGameStory : CGameEvent {
                         numRegionsLostTitle = CLocalisationManager.GetText("Operations_Report_Election_State_Text", CLocalisationManager.ETextType.EAllText);
                         numRegionsLostTitle = numRegionsLostTitle.Replace("%Character", (mnNewPresidentTurn == 0 ? CStatsManager.Election.ElectionIncumbentName : CStatsManager.Election.ElectionChallangerName));    
                     } else if(mnTurn==2 || (mnTurn % CGame.mpStats.ElectionTurns) != 2) {
-                        if(mpCurrentMission != null && IsMissionComplete(mpCurrentMission)) {
+                        if(missionComplete) {
                             numRegionsLostTitle = mpCurrentMission.Reward.Text;
                             CFaction faction = mlMissionFactions.Count > 0 ? mlMissionFactions[0] : null;
                             CRegion region = mlMissionRegions.Count > 0 ? mlMissionRegions[0] : null;
@@ -1321,8 +1323,8 @@ public class CGameStory : CGameEvent {
         mbNewAttackPhase = true;
         CUIManager.HideOverlay("EventInfo", 0.0f);
         DeleteLines();
-        // The index advances before the faction is read, so removing a destroyed faction from
-        // mlActiveFactions during an attack can shift which faction comes next.
+        // The index advances before the faction is read. A faction destroyed during an attack
+        // leaves mlActiveFactions with the index moved to the attacker's new place.
         mnCurrentFaction++;
         // Wrapping past the last active faction ends a full round. The turn counter only advances
         // here.

@@ -304,6 +304,83 @@ public class SkirmishTests
 	}
 
 	[Fact]
+	public void ACartelBeatingAnEarlierCartelLeavesEveryOtherCartelItsTurn()
+	{
+		CGameSkirmish pGame = StartSkirmish();
+		PassPoliceTurn(pGame);
+		WaitFor(() => pGame.CurrentFaction.meFaction == EFaction.F_CartelGreen, 60.0f);
+
+		// Green, after its hires: Red is down to one lone officer, and it is all Green can attack.
+		CFaction pGreen = pGame.CurrentFaction;
+		CRegion pLast = pGame.mlRegions.Find(r => r.mpFaction.meFaction == EFaction.F_CartelRed && r.mpConnectedRegions.Exists(n => n.mpFaction == pGreen));
+		foreach (CRegion pRegion in pLast.mpFaction.mlFactionRegions.ToArray())
+		{
+			if (pRegion != pLast)
+			{
+				Hand(pRegion, pGreen);
+			}
+		}
+		foreach (CRegion pRegion in pGame.mlRegions)
+		{
+			if (pRegion.mpFaction != pGreen && pRegion.mpConnectedRegions.Exists(n => n.mpFaction == pGreen))
+			{
+				pRegion.mnTroops = pRegion == pLast ? 1 : 100;
+			}
+		}
+		pLast.mpConnectedRegions.Find(n => n.mpFaction == pGreen).mnTroops = 30;
+
+		WaitFor(() => pGame.CurrentFaction != pGreen, 60.0f);
+		Assert.Same(pGreen, pLast.mpFaction);
+		Assert.Equal(new[] { EFaction.F_CartelYellow, EFaction.F_Police }, TurnsUntilPolice(pGame));
+	}
+
+	[Fact]
+	public void ACartelWhoseLastRegionAnEventEmptiesLeavesTheTurnOrderAndEventsGoOn()
+	{
+		CGameSkirmish pGame = StartSkirmish();
+		CFaction pPolice = pGame.CurrentFaction;
+		// From turn 3 an ambush every turn: a random cartel loses a troop in a random region.
+		CStatsManager.Stats.EventChance = 100;
+		foreach (GameEvent[] pEvents in new[] { CStatsManager.Events, CStatsManager.PreElectionEvents, CStatsManager.PostElectionEvents })
+		{
+			foreach (GameEvent pEvent in pEvents)
+			{
+				pEvent.EventTurn = pEvent.EventName == "Ambush" ? 3 : 1000;
+			}
+		}
+		PassPoliceTurn(pGame);
+		TurnsUntilPolice(pGame);
+		PassPoliceTurn(pGame);
+		TurnsUntilPolice(pGame);
+
+		// Before the turn-3 report: each cartel keeps one region with a lone officer.
+		List<CFaction> lCartels = new List<CFaction>();
+		foreach (CRegion pRegion in pGame.mlRegions)
+		{
+			if (pRegion.mpFaction == pPolice)
+			{
+				continue;
+			}
+			if (lCartels.Contains(pRegion.mpFaction))
+			{
+				Hand(pRegion, pPolice);
+			}
+			else
+			{
+				lCartels.Add(pRegion.mpFaction);
+				pRegion.mnTroops = 1;
+			}
+		}
+		pGame.mnCorruption = 0;
+
+		Assert.Contains("Event_Title_Text: Ambush", PassPoliceTurn(pGame));
+		CFaction pEmptied = lCartels.Find(f => f.mlFactionRegions.Count == 0);
+		Assert.DoesNotContain(pEmptied.meFaction, TurnsUntilPolice(pGame));
+		Assert.Contains("Event_Title_Text: Ambush", PassPoliceTurn(pGame));
+		Assert.Equal(EFaction.F_Police, TurnsUntilPolice(pGame)[^1]);
+	}
+
+	[Fact]
 	public void ARegionLostToCorruptionBringsADeactivatedCartelIntoTheTurnOrder()
 	{
 		CGameSkirmish pGame = StartSkirmish();

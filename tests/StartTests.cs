@@ -13,7 +13,8 @@ public class StartTests
 		Host.Wait(3.5f);
 		Assert.Contains("screen MainMenu", Host.Show());
 
-		Assert.True(Host.Press("MainMenu/No_Button"));
+		Assert.True(Host.Press("MainMenu/Story_Button"));
+		Assert.True(Host.Press("MainMenu/PlayTutorial_Panel/No_Button"));
 		string sShown = Host.Show();
 		Assert.Contains("overlay Difficulty", sShown);
 		Assert.Contains("SelectDifficulty_Text: Choose a difficulty", sShown);

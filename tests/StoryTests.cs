@@ -525,12 +525,16 @@ public class StoryTests
 	}
 
 	[Fact]
-	public void AMissionNotMetPaysNothing()
+	public void AMissionNotMetIsNeitherPaidNorCountedInTheReport()
 	{
-		StartStory();
+		CGameStory pGame = StartStory();
+		int nCash = pGame.FactionCash;
 		int[] pCash = CashAroundTheNextReport();
 		Assert.Equal(pCash[0], pCash[1]);
-		Assert.DoesNotContain("was a success", Host.Show());
+		string sShown = Host.Show();
+		Assert.DoesNotContain("was a success", sShown);
+		Assert.Contains("MissionBonus_Value_Text: $0K", sShown);
+		Assert.Contains("Total_Value_Text: " + (pCash[1] - nCash) + "K", sShown);
 	}
 
 	[Fact]

@@ -116,10 +116,12 @@ namespace UnityEngine
 			return Find(type, "Update") != null || Find(type, "Start") != null;
 		}
 
+		// As in Unity, an exception thrown by a script's message is logged and the frame goes on.
 		internal static void Send(Component c, string name)
 		{
 			MethodInfo m = Find(c.GetType(), name);
-			if (m != null) m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
+			try { if (m != null) m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null); }
+			catch (Exception e) { Debug.LogError(e); }
 		}
 
 		// SendMessage: the most derived type declaring the name with 0 or 1 parameter; with a value,
