@@ -2202,6 +2202,16 @@ public class CGameEvent : CGame
         }
     }
 
+    /// <summary>
+    /// Takes a faction with no regions left out of the turn order. The index is found again, so
+    /// NextFaction goes on to the faction after the current one.
+    /// </summary>
+    protected void RemoveActiveFaction(CFaction faction)
+    {
+        mlActiveFactions.Remove(faction);
+        mnCurrentFaction = mlActiveFactions.IndexOf(mpCurrentFaction);
+    }
+
     protected void ChangeCorruption(int deltaCorruption)
     {
         mnCorruption += deltaCorruption;
@@ -2240,8 +2250,7 @@ public class CGameEvent : CGame
         // A cartel left with no regions is out of the game, as after a lost battle.
         if (!oldFaction.IsPlayer && oldFaction.mlFactionRegions.Count == 0)
         {
-            mlActiveFactions.Remove(oldFaction);
-            mnCurrentFaction = mlActiveFactions.IndexOf(mpCurrentFaction);
+            RemoveActiveFaction(oldFaction);
         }
         
         // The loss check runs on the current faction, so it catches the player losing their last

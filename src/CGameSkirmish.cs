@@ -376,10 +376,8 @@ public class CGameSkirmish : CGameEvent
                                     CGameManager.mbStoryComplete = true;
                                     return;
                                 }
-                                // The beaten faction leaves mlActiveFactions; the index is found again so
-                                // NextFaction goes on to the faction after the attacker.
-                                mlActiveFactions.Remove(cFactionB);
-                                mnCurrentFaction = mlActiveFactions.IndexOf(mpCurrentFaction);
+                                // The beaten faction leaves the turn order.
+                                RemoveActiveFaction(cFactionB);
                             }
                         }
                         

@@ -400,8 +400,7 @@ public class CGameStory : CGameEvent {
                                     // The destroyed faction is remembered so the next budget
                                     // report can announce it.
                                     mpDestroyedFaction = defender;
-                                    mlActiveFactions.Remove(defender);
-                                    mnCurrentFaction = mlActiveFactions.IndexOf(mpCurrentFaction);
+                                    RemoveActiveFaction(defender);
                                 }
                             }
                         }
@@ -1323,8 +1322,8 @@ public class CGameStory : CGameEvent {
         mbNewAttackPhase = true;
         CUIManager.HideOverlay("EventInfo", 0.0f);
         DeleteLines();
-        // The index advances before the faction is read. A faction destroyed during an attack
-        // leaves mlActiveFactions with the index moved to the attacker's new place.
+        // The index advances before the faction is read. RemoveActiveFaction keeps it on the
+        // current faction when a destroyed one leaves mlActiveFactions.
         mnCurrentFaction++;
         // Wrapping past the last active faction ends a full round. The turn counter only advances
         // here.
