@@ -55,9 +55,8 @@ public class CGraphics : MonoBehaviour {
 		lSprite.transform.localPosition = position;
 		lSprite.transform.RotateAroundLocal( new Vector3(0,0,1), rotation);
 		lSprite.transform.localScale = scale;
-		// New sprites always use the first atlas, even when the sprite was found in a later one.
-		// An empty list throws here.
-		lSprite.atlas = pAtlases[0];        
+		// New sprites use the reference atlas that holds their sprite.
+		lSprite.atlas = pAtlases.Find(a => a.spriteList.Contains(pTexture));        
 		lSprite.spriteName = pTexture.name;        
         lSprite.depth = 0;
         lSprite.pivot = UIWidget.Pivot.Center;        

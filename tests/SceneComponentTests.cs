@@ -55,6 +55,7 @@ public class SceneComponentTests
 
 		Atlas("Menu Atlas", "Badge");
 		UIAtlas pReference = Atlas("Map Reference Atlas", "Token");
+		UIAtlas pSecondReference = Atlas("Unit Reference Atlas", "Officer");
 		CGraphics pGraphics = new GameObject("Graphics").AddComponent<CGraphics>();
 
 		UISprite pSprite = pGraphics.CreateSprite("Token", new Vector2(10.0f, 20.0f), 0.0f, Vector2.one);
@@ -62,6 +63,11 @@ public class SceneComponentTests
 		Assert.Same(pReference, pSprite.atlas);
 		Assert.Equal("Token", pSprite.spriteName);
 		Assert.Equal(new Vector3(10.0f, 20.0f, 0.0f), pSprite.transform.localPosition);
+
+		// A sprite that only a later reference atlas holds gets that atlas.
+		UISprite pOfficer = pGraphics.CreateSprite("Officer", Vector2.zero, 0.0f, Vector2.one);
+		Assert.Same(pSecondReference, pOfficer.atlas);
+		Assert.NotNull(pOfficer.atlas.GetSprite(pOfficer.spriteName));
 
 		// Only atlases named as reference atlases are searched.
 		Assert.Null(pGraphics.CreateSprite("Badge", Vector2.zero, 0.0f, Vector2.one));
