@@ -75,9 +75,9 @@ public class CActionPanel : CGameScreen
 				if(!this.mpHireOfficerButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Hire);}
 				
-				// In the tutorial the button is locked and the tutorial callback fires even when the
-				// press found it already disabled, so the callback can run more than once.
-				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
+				// In the tutorial a press that finds the button enabled locks it and fires the
+				// tutorial callback, so the callback runs once.
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial && !this.mpHireOfficerButton.disabled)
 				{
 					this.mpHireOfficerButton.disabled = true;
 
@@ -95,7 +95,7 @@ public class CActionPanel : CGameScreen
 				if(!this.mpRedeployButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Redeploy);}
 				
-				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial && !this.mpRedeployButton.disabled)
 				{
 					this.mpRedeployButton.disabled = true;
 					
@@ -113,7 +113,7 @@ public class CActionPanel : CGameScreen
 				if(!this.mpInternalAffairsButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Affairs);}
 				
-				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial && !this.mpInternalAffairsButton.disabled)
 				{
 					this.mpInternalAffairsButton.disabled = true;
 					
@@ -131,7 +131,7 @@ public class CActionPanel : CGameScreen
 				if(!this.mpIntelButton.disabled)
 				{lGame.ChangeBudgetState(EBudgetState.BS_Intel);}
 				
-				if (CGameManager.meGameMode == EGameMode.GM_Tutorial)
+				if (CGameManager.meGameMode == EGameMode.GM_Tutorial && !this.mpIntelButton.disabled)
 				{
 					this.mpIntelButton.disabled = true;
 					

@@ -153,8 +153,8 @@ public class CBattleHandler
 					GenerateDiceRoll( mbTutorialBattle );
 					SortDiceRoll();					
 				
-					// Check if skipping animations
-					if(CGameManager.mbFastAnimations)
+					// Check if skipping animations; the tutorial's battle is never skipped
+					if(CGameManager.mbFastAnimations && !mbTutorialBattle)
 					{
 						OnSkipBattle();
 						return true;

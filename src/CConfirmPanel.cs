@@ -61,8 +61,9 @@ public class CConfirmPanel : CGameScreen
 						}
 
                         // After a confirm the end phase button is enabled no matter which budget
-                        // state was handled.
-                        pGame.UIScreen.SetEndPhaseButtonState(true);
+                        // state was handled, but not in the tutorial, which decides when the
+                        // phase can end.
+                        pGame.UIScreen.SetEndPhaseButtonState(CGameManager.meGameMode != EGameMode.GM_Tutorial);
 						
 						CUIManager.HideOverlay("Confirm", 0.2f);
 					}

@@ -223,7 +223,7 @@ public class CGameStoryTutorial : CGame
         mnCurrentFaction = mlActiveFactions.Count;
         foreach (CRegion pr in mlRegions)
         {
-            pr.DetectFOW(mpCurrentFaction);
+            pr.DetectFOW(police);
         }
         mpAttackRegionInfo = CUIManager.GetOverlayScript("AttackRegionInfo") as CRegionInfo;
         mpDefendRegionInfo = CUIManager.GetOverlayScript("DefendRegionInfo") as CRegionInfo;

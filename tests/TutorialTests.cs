@@ -102,7 +102,11 @@ public class TutorialTests
 		Assert.IsType<CGameStoryTutorial>(CGameManager.mpGame);
 		Assert.Equal(ETutorialID.ETutorial1, Step);
 		Assert.NotNull(Host.Shown("Gameplay"));
-		Assert.Contains(CLocalisationManager.GetText("Tutorial1", CLocalisationManager.ETextType.ETutorialText), Host.Show());
+		string sShown = Host.Show();
+		Assert.Contains(CLocalisationManager.GetText("Tutorial1", CLocalisationManager.ETextType.ETutorialText), sShown);
+
+		// The police see their own troops from the start.
+		Assert.Contains("region Sinaloa: colour 0.05 0.09 0.66 troops 1", sShown);
 	}
 
 	[Fact]
@@ -183,9 +187,20 @@ public class TutorialTests
 		PlayTo(9);
 		Assert.True(Region("Coahuila").RegionFOW);
 		int nCash = Game.FactionCash;
+
+		// The redeploy button, used in step 7, is locked: its press puts no marker on Nayarit.
+		Transform pNayarit = Region("Nayarit").mpTroop.transform;
+		int nChildren = pNayarit.childCount;
+		Press("Action/Redeploy_Button");
+		Assert.Equal(nChildren, pNayarit.childCount);
 		PlayStep(9);
 		Assert.False(Region("Coahuila").RegionFOW);
 		Assert.Equal(nCash - CStatsManager.Stats.IntelCost, Game.FactionCash);
+
+		// The tutorial ends the support phase, not the game's own End Phase button.
+		Press("Gameplay/EndPhaseButton");
+		Assert.Equal(EGameState.GS_Budget, Game.meGameState);
+		Assert.Equal(ETutorialID.ETutorial10, Step);
 	}
 
 	[Fact]
@@ -204,9 +219,15 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void StepTwelveSinaloaTakesChihuahuaWithThePresetDice()
+	public void StepTwelveSinaloaTakesChihuahuaWithThePresetDiceAlsoWithFastAnimations()
 	{
-		PlayTo(12);
+		// Fast animations, set in the options, skip every battle but the tutorial's.
+		string sPrefs = GameStart.NewPrefsFile();
+		GameStart.ToMainMenu(sPrefs);
+		Press("MainMenu/Options_Button");
+		Press("Options/Fast_Attack_Button");
+		PlayTo(12, sPrefs);
+		Assert.True(CGameManager.mbFastAnimations);
 		PlayStep(12);
 		Assert.True(Region("Chihuahua").mpFaction.IsPlayer);
 		Assert.Equal(1, Region("Chihuahua").mnTroops);
