@@ -195,8 +195,8 @@ public class CFaction
 				break;
 			}
 
-			// Increment while the defending troops are not more than own troops
-			while (nTimes > 0 && pRegion.mpDefend.mnTroops < pRegion.mpAttack.mnTroops + 1)
+			// Increment while own troops are not more than the enemy's, until they hold one more
+			while (nTimes > 0 && pRegion.mpAttack.mnTroops < pRegion.mpDefend.mnTroops + 1)
 			{
                 if (ChangeCash(-pGameStats.HireCost))
                 {
@@ -434,7 +434,7 @@ public class CFaction
 				CRegion defendRegion = pTheirRegion;
 
 				// Check enemy list
-				if (meAggression == EAggression.A_Aggressive)
+				if (meAggression == EAggression.A_Passive)
 				{
 					if (mlFactionEnemyList.Find (delegate(CFaction f) { return f == defendRegion.mpFaction; }) == null)
 					{

@@ -953,13 +953,14 @@ public class CGameSkirmish : CGameEvent
                                 region.RemoveTroops (1);
                                 // A region emptied by corruption goes to another faction. It
                                 // leaves mlFactionRegions while the outer loop is indexing it, so
-                                // the next region can be skipped.
+                                // the index steps back to the region that took its place.
                                 if (region.mnTroops <= 0) {
                                     removedRegions++;
                                     if (!RegionNewFaction (region)) {
                                         return;
                                     }
                                     pRegionName = region.name;
+                                    j--;
                                 }                                
                             }
                         }

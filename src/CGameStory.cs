@@ -898,13 +898,15 @@ public class CGameStory : CGameEvent {
                                     r.RemoveTroops(1);
                                     // A region left with no troops goes to a rival faction. If
                                     // that leaves the player with no regions, the game ends and
-                                    // the report is abandoned.
+                                    // the report is abandoned. Otherwise it has left the list, and
+                                    // the index steps back to the region that took its place.
                                     if(r.mnTroops <= 0) {
                                         numFactionsAffected++;
                                         nameLast = r.name;
                                         if(!RegionNewFaction(r)) {
                                             return;
                                         }
+                                        i--;
                                     }
                                 }
                             }
@@ -1035,6 +1037,7 @@ public class CGameStory : CGameEvent {
                         mpCurrentEvent = null;
                         mpCurrentMission = null;
                         mpCurrentEffect = null;
+                        mpDestroyedFaction = null;
                         return;
                     } else if(mnNewPresidentTurn == 0 && mnTurn % CGame.mpStats.ElectionTurns == 1) {
                         Debug.Log("Election Win");

@@ -307,21 +307,31 @@ public class MultiplayerTests
 	public void AIFactionsPlayTheirTurnsByThemselvesAndHandBack()
 	{
 		ToSetup();
+		// Green is AI Easy, Yellow AI Hard.
+		Scroll(3, "ScrollBack_Button");
 		CGame pGame = Start();
 		CFaction pRed = pGame.CurrentFaction;
 		CFaction pGreen = Faction(pGame, EFaction.F_CartelGreen);
+		CFaction pYellow = Faction(pGame, EFaction.F_CartelYellow);
 		ToBudget(pGame);
 		Host.Press("GameplayMultiplayer/EndPhaseButton");
 		Host.Wait(2.0f);
 		Host.Press("GameplayMultiplayer/EndPhaseButton");
 		Assert.Equal(pGreen, pGame.CurrentFaction);
 
-		// The AI's first attack of a turn is always tried; its target keeps it as an enemy.
+		// Nobody has attacked yet: AI Easy only strikes back, so Green attacks no one.
+		Assert.True(Host.Press("MultiplayerTurn/Confirm_Button"));
+		Host.Wait(1.0f);
+		Assert.Equal(pYellow, pGame.CurrentFaction);
+		Assert.DoesNotContain(pGame.mlRegions.Select(r => r.mpFaction).Distinct(), f => f.mlFactionEnemyList.Contains(pGreen));
+
+		// AI Hard attacks anyone: its first attack of a turn is always tried, and its target keeps
+		// it as an enemy.
 		Assert.True(Host.Press("MultiplayerTurn/Confirm_Button"));
 		Host.Wait(1.0f);
 		Assert.Equal(EFaction.F_Police, pGame.CurrentFaction.meFaction);
 		Assert.Contains("NextPlayer_Text: The Police are taking their turn.", Host.Show());
-		Assert.Contains(pGame.mlRegions.Select(r => r.mpFaction).Distinct(), f => f.mlFactionEnemyList.Contains(pGreen));
+		Assert.Contains(pGame.mlRegions.Select(r => r.mpFaction).Distinct(), f => f.mlFactionEnemyList.Contains(pYellow));
 
 		// Round two: back to the human, who collects the income of the regions held.
 		Assert.True(Host.Press("MultiplayerTurn/Confirm_Button"));

@@ -413,6 +413,33 @@ public class SkirmishTests
 	}
 
 	[Fact]
+	public void CorruptionGoesOnToTheRegionAfterOneItEmpties()
+	{
+		CGameSkirmish pGame = StartSkirmish();
+		CFaction pPolice = pGame.CurrentFaction;
+		PassPoliceTurn(pGame);
+		TurnsUntilPolice(pGame);
+
+		// Before the turn-2 report: every officer of the police's first two regions is sure to be
+		// fired, one in the first and five in the next.
+		CRegion pEmptied = pPolice.mlFactionRegions[0];
+		CRegion pNext = pPolice.mlFactionRegions[1];
+		pEmptied.mnTroops = 1;
+		pNext.mnTroops = 5;
+		foreach (CRegion pRegion in new[] { pEmptied, pNext })
+		{
+			pRegion.meBonusRegion = ERegionBonus.RB_Corruption;
+			pRegion.mnBonusAmount = 200;
+		}
+		pGame.mnCorruption = 1;
+
+		Host.Wait(2.0f);
+		Assert.NotNull(Host.Shown("Budget"));
+		Assert.NotSame(pPolice, pEmptied.mpFaction);
+		Assert.NotSame(pPolice, pNext.mpFaction);
+	}
+
+	[Fact]
 	public void HoldingEveryRegionWinsWithTheSkirmishTextAndConfirmGoesBackToTheMenu()
 	{
 		CGameSkirmish pGame = StartSkirmish();

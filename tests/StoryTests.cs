@@ -460,6 +460,94 @@ public class StoryTests
 		Assert.False(CUIManager.GetOverlay("Battle").transform.FindChild("Anchor - Bottom Right").gameObject.active);
 	}
 
+	[Fact]
+	public void ACartelHiresIntoItsRegionWeakerThanANeighbourUntilItIsStronger()
+	{
+		CGameStory pGame = StartStory();
+		ToAttackPhase();
+		Assert.True(Host.Press("Gameplay/EndPhaseButton"));
+		CFaction pCartel = pGame.mpCurrentFaction;
+		Assert.Equal(EGameState.GS_SupportIntro, pGame.meGameState);
+
+		// Before its budget: one officer everywhere but a neighbour of the cartel's, which holds 20,
+		// and cash enough for that many hires.
+		foreach (CRegion pRegion in pGame.mlRegions)
+		{
+			pRegion.SetTroops(1);
+		}
+		CRegion pWeak = pCartel.mlFactionRegions.Find(r => r.GetEnemyRegionConnections().Count > 0);
+		CRegion pNeighbour = pWeak.GetEnemyRegionConnections()[0];
+		pNeighbour.SetTroops(20);
+		pCartel.SetCash(70000);
+
+		for (float fTime = 0.0f; fTime < 10.0f && pGame.meGameState == EGameState.GS_SupportIntro; fTime += Host.FrameTime)
+		{
+			Host.Wait(Host.FrameTime);
+		}
+		Assert.Equal(EGameState.GS_Budget, pGame.meGameState);
+		Assert.True(pWeak.mnTroops > pNeighbour.mnTroops);
+	}
+
+	[Fact]
+	public void CorruptionGoesOnToTheRegionAfterOneItEmpties()
+	{
+		CGameStory pGame = StartStory();
+		PlayOn(1, EGameState.GS_SupportIntro);
+
+		// Before the turn-2 report: every officer of the police's first two regions is sure to be
+		// fired, one in the first and five in the next.
+		CRegion pEmptied = pGame.mpCurrentFaction.mlFactionRegions[0];
+		CRegion pNext = pGame.mpCurrentFaction.mlFactionRegions[1];
+		pEmptied.SetTroops(1);
+		pNext.SetTroops(5);
+		foreach (CRegion pRegion in new[] { pEmptied, pNext })
+		{
+			pRegion.meBonusRegion = ERegionBonus.RB_Corruption;
+			pRegion.mnBonusAmount = 200;
+		}
+		pGame.mnCorruption = 1;
+
+		PlayOn(0, EGameState.GS_BudgetReport);
+		Assert.False(pEmptied.mpFaction.IsPlayer);
+		Assert.False(pNext.mpFaction.IsPlayer);
+	}
+
+	[Fact]
+	public void ACartelWipedOutBeforeAnElectionIsNotReportedAgainAfterIt()
+	{
+		CGameStory pGame = StartStory();
+		OnlyEvent("Tip-Off");
+
+		// The turn before the election: the police take a cartel's last region.
+		PlayOn(CStatsManager.Stats.ElectionTurns - 2, EGameState.GS_Target);
+		CRegion[] pPair = PoliceNextToEnemy();
+		CFaction pCartel = pPair[1].mpFaction;
+		CFaction pOther = pGame.mlRegions.Find(r => !r.mpFaction.IsPlayer && r.mpFaction != pCartel).mpFaction;
+		foreach (CRegion pRegion in pCartel.mlFactionRegions.ToArray())
+		{
+			if (pRegion != pPair[1])
+			{
+				pRegion.SetNewFaction(pOther);
+			}
+		}
+		pPair[0].SetTroops(30);
+		Attack(pPair[0], pPair[1]);
+		Assert.True(Host.Press("Battle/SkipBattleButton"));
+		Host.Wait(Host.FrameTime);
+		Assert.True(Host.Press("Deploy/Confirm_Button"));
+
+		string sWipedOut = "have been wiped out";
+		PlayOn(1, EGameState.GS_BudgetReport);
+		Assert.Contains(sWipedOut, Host.Show());
+		PlayOn(0, EGameState.GS_Event);
+		Assert.NotNull(Host.Shown("Election"));
+		Host.Wait(3.0f);
+		Assert.True(Host.Press("Election/EndPhaseButton"));
+
+		PlayOn(1, EGameState.GS_BudgetReport);
+		Assert.DoesNotContain(sWipedOut, Host.Show());
+	}
+
 	static int CartelTroops()
 	{
 		int nTroops = 0;
