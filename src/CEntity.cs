@@ -26,8 +26,7 @@ public abstract class CEntity {
 	}
 	
 	/// <summary>
-	/// Values past ±π flip to the opposite limit rather than wrapping: 3.5 becomes -π, not 3.5 -
-	/// 2π.
+	/// Values past ±π wrap round by 2π: 3.5 becomes 3.5 - 2π.
 	/// </summary>
 	public Vector2 PreviousRotation
 	{
@@ -36,20 +35,20 @@ public abstract class CEntity {
 			previousRotation = value;
 			if( previousRotation.y > System.Math.PI )
 			{
-				previousRotation.y = -Mathf.PI;
+				previousRotation.y -= 2 * Mathf.PI;
 			}
 			else if ( previousRotation.y < -System.Math.PI )
 			{
-				previousRotation.y = Mathf.PI;
+				previousRotation.y += 2 * Mathf.PI;
 			}
 			
 			if( previousRotation.x > System.Math.PI )
 			{
-				previousRotation.x = -Mathf.PI;
+				previousRotation.x -= 2 * Mathf.PI;
 			}
 			else if ( previousRotation.x < -System.Math.PI )
 			{
-				previousRotation.x = Mathf.PI;
+				previousRotation.x += 2 * Mathf.PI;
 			}
 		}
 	}
@@ -60,20 +59,20 @@ public abstract class CEntity {
 			currentRotation = value;
 			if( currentRotation.y > System.Math.PI )
 			{
-				currentRotation.y = -Mathf.PI;
+				currentRotation.y -= 2 * Mathf.PI;
 			}
 			else if ( currentRotation.y < -System.Math.PI )
 			{
-				currentRotation.y = Mathf.PI;
+				currentRotation.y += 2 * Mathf.PI;
 			}
 			
 			if( currentRotation.x > System.Math.PI )
 			{
-				currentRotation.x = -Mathf.PI;
+				currentRotation.x -= 2 * Mathf.PI;
 			}
 			else if ( currentRotation.x < -System.Math.PI )
 			{
-				currentRotation.x = Mathf.PI;
+				currentRotation.x += 2 * Mathf.PI;
 			}
 		}
 	}

@@ -105,8 +105,8 @@ public class CEventInfo : CGameScreen
                     mpBonusSprite.spriteName = "Bonus_Icon_Attack";
                     break;
                 case "Corruption":
-                    // Corruption and MissTurn leave the bonus sprite name unchanged but still make
-                    // it visible below.
+                    // Corruption and MissTurn have no small bonus icon, so the bonus sprite is
+                    // hidden for them below.
                     break;
                 case "MissTurn":
                     break;
@@ -114,7 +114,7 @@ public class CEventInfo : CGameScreen
 
             mpBonusSprite.MarkAsChanged();
             mpBonusSprite.MakePixelPerfect();
-            mpBonusSprite.alpha = 1;
+            mpBonusSprite.alpha = pEvent.Effects[0].Type == "Corruption" || pEvent.Effects[0].Type == "MissTurn" ? 0 : 1;
 
             // Any flux other than "-" shows the plus sprite.
             if (pEvent.Effects[0].Flux.Equals("-"))

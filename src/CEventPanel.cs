@@ -150,9 +150,10 @@ public class CEventPanel : CGameScreen
                 case "Corruption":
                     mpBonusIcon.spriteName = "CorruptionBonusLarge";
                     break;
-                // MissTurn and unknown types keep the previous bonus sprite name even though the
-                // icon is made visible.
+                // MissTurn has no bonus icon, so none is shown. Unknown types keep the previous
+                // bonus sprite name even though the icon is made visible.
                 case "MissTurn":
+                    mpBonusIcon.alpha = 0;
                     break;
                 default:
                     break;

@@ -522,9 +522,10 @@ public class CGame
 	// Delete all line renderers
 	protected void DeleteLines()
 	{
-		// Delete player lines
+		// Delete player lines, with the material copy each one was given
 		foreach (GameObject o in mlLineRenderers)
 		{
+			GameObject.Destroy(o.GetComponent<LineRenderer>().material);
 			GameObject.Destroy(o);
 		}
 		

@@ -255,8 +255,8 @@ public class CGameEvent : CGame
         foreach (CRegion region in mlRegions)
         {
             // All quotas are used up, either because truncation left extra regions or because
-            // every count reached 0. The remaining regions go to any active faction at random.
-            if (startCount.Count <= 0)
+            // every count left is 0. The remaining regions go to any active faction at random.
+            if (startingRegionTotal <= 0)
             {
                 // NGUITools.RandomRange includes its upper bound, hence Count - 1. This pattern
                 // recurs throughout the file.
@@ -1288,6 +1288,7 @@ public class CGameEvent : CGame
             // everything shown was a preview.
             FactionCash -= mnTroopChange * pMpStats.AffairsCost;
             mnCorruption -= mnTroopChange * pMpStats.AffairsCorruption;
+            mnTroopChange = 0;
 
             if (mnCorruption < 0) mnCorruption = 0;
 

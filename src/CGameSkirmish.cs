@@ -689,6 +689,7 @@ public class CGameSkirmish : CGameEvent
             // is the same as the preview.
             FactionCash -= mnTroopChange * CGame.mpStats.AffairsCost;
             mnCorruption -= mnTroopChange * CGame.mpStats.AffairsCorruption;
+            mnTroopChange = 0;
             if (mnCorruption < 0) { mnCorruption = 0; }
             pUIScreen.SetCorruption (mnCorruption, false);
             pUIScreen.PlayCorruptionAnimation ();

@@ -653,6 +653,7 @@ public class CGameStory : CGameEvent {
             // mnMoneyTemp.
             FactionCash -= mnTroopChange * CGame.mpStats.AffairsCost;
             mnCorruption -= mnTroopChange * CGame.mpStats.AffairsCorruption;
+            mnTroopChange = 0;
             if(mnCorruption < 0) {
                 mnCorruption = 0;
             }

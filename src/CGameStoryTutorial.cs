@@ -1060,6 +1060,7 @@ public class CGameStoryTutorial : CGame
         {
             FactionCash -= mnTroopChange * gameStats.AffairsCost;
             mnCorruption -= mnTroopChange * gameStats.AffairsCorruption;
+            mnTroopChange = 0;
             if (mnCorruption < 0)
                 mnCorruption = 0;
             pUIScreen.SetCorruption(mnCorruption, false);
@@ -1327,7 +1328,8 @@ public class CGameStoryTutorial : CGame
                     string lostRegion = string.Empty;
                     int regionsLost = 0;
                     // The list is indexed rather than enumerated, because RegionNewFaction moves a
-                    // lost region out of this faction's list while the loop runs.
+                    // lost region out of this faction's list while the loop runs; the index then
+                    // steps back to the region that took its place.
                     for (int i = 0; i < mpCurrentFaction.mlFactionRegions.Count; i++)
                     {
                         CRegion poRegion = mpCurrentFaction.mlFactionRegions[i];
@@ -1358,6 +1360,7 @@ public class CGameStoryTutorial : CGame
                                         RegionNewFaction(poRegion);
                                         lostRegion = poRegion.name;
                                         regionLost = true;
+                                        i--;
                                     }
                                 }
                             }

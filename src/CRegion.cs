@@ -318,12 +318,12 @@ public class CRegion : CNode
 	}
 	
 	/// <summary>
-	/// A region without a bonus has its bonus object hidden, so it is shown here to display the
-	/// pending count text.
+	/// A region without a bonus icon (no bonus, or corruption in multiplayer) has its bonus object
+	/// hidden, so it is shown here to display the pending count text.
 	/// </summary>
 	public void StartTroopDeployment()
 	{
-		if( meBonusRegion == ERegionBonus.RB_None  )
+		if( meBonusRegion == ERegionBonus.RB_None || (meBonusRegion == ERegionBonus.RB_Corruption && CGameManager.meGameMode == EGameMode.GM_Multiplayer) )
 		{
 			mpBonusObject.SetActiveRecursively(true);			
 			mpBonusIcon.alpha = 0.0f;
@@ -352,7 +352,7 @@ public class CRegion : CNode
 	public void CancelTroopDeployment()
 	{
 		mpLabel.text = mnTroops.ToString();
-		if( meBonusRegion == ERegionBonus.RB_None  )
+		if( meBonusRegion == ERegionBonus.RB_None || (meBonusRegion == ERegionBonus.RB_Corruption && CGameManager.meGameMode == EGameMode.GM_Multiplayer) )
 		{
 			mpBonusObject.SetActiveRecursively(false);
 		}
@@ -385,9 +385,11 @@ public class CRegion : CNode
 		mpFaction = faction;
 		mpFaction.AddRegion( this );		
 		
-		// Always true after the assignment above, so the region and all neighbours lose fog of
-		// war; the DetectFOW branch never runs.
-		if( mpFaction == faction )
+		// The fog is that of the faction whose turn it is: a region it takes and all neighbours
+		// lose fog of war, and one that goes to another faction (corruption, an event) is worked
+		// out again from its view.
+		CFaction lCurrentFaction = CGameManager.mpGame.CurrentFaction;
+		if( lCurrentFaction == faction )
 		{
 			SetFOW( false );
 						
@@ -398,11 +400,11 @@ public class CRegion : CNode
 		}
 		else
 		{
-			DetectFOW( faction );
+			DetectFOW( lCurrentFaction );
 						
 			foreach( CRegion region in mpConnectedRegions )
 			{				
-				region.DetectFOW( faction );
+				region.DetectFOW( lCurrentFaction );
 			}
 		}
 		

@@ -111,12 +111,7 @@ public static class CSoundManager
         GameObject sound = pAudioSourcesSFX[snd];
         sound.active = true;
         AudioSource audioSource = sound.GetComponent<AudioSource>();
-        // Loop is only ever switched on here, never off, so a sound once played with loop keeps
-        // looping on later plays.
-        if (loop)
-        {
-            audioSource.loop = loop;
-        }
+        audioSource.loop = loop;
         audioSource.Play();
 
         return true;
@@ -288,11 +283,7 @@ public static class CSoundManager
         sound.active = true;
         
         AudioSource audioSource = sound.GetComponent<AudioSource>();
-        // As with SFX, loop is never reset to false here.
-        if (loop)
-        {
-            audioSource.loop = loop;
-        }
+        audioSource.loop = loop;
         audioSource.Play();
 
         return true;

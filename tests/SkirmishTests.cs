@@ -437,6 +437,14 @@ public class SkirmishTests
 		Assert.NotNull(Host.Shown("Budget"));
 		Assert.NotSame(pPolice, pEmptied.mpFaction);
 		Assert.NotSame(pPolice, pNext.mpFaction);
+
+		// The regions handed on lift no fog: the police still see only what they hold and its
+		// neighbours.
+		foreach (CRegion pRegion in pGame.mlRegions)
+		{
+			bool bSeen = pRegion.mpFaction == pPolice || pRegion.mpConnectedRegions.Exists(delegate(CRegion r) { return r.mpFaction == pPolice; });
+			Assert.True(bSeen != pRegion.RegionFOW, pRegion.name);
+		}
 	}
 
 	[Fact]
