@@ -488,10 +488,10 @@ public class CBattleHandler
 	/// <summary>Fast battle calculation</summary>
 	public void FastBattle()
 	{
-		bool bRolling = false;
+		bool bBattleOver = false;
 		// The loop runs until one side is exhausted. Each pass removes at least one troop, so it
 		// always terminates.
-		while( !bRolling )
+		while( !bBattleOver )
 		{
 			GenerateDiceRoll(false);
 			SortDiceRoll();
@@ -500,7 +500,7 @@ public class CBattleHandler
 			// before each simulated round, which also covers a battle that starts already decided.
 			if(mpAttackRegion.mnTroops <= 1)
 			{
-				bRolling = true;
+				bBattleOver = true;
 				
 				// Post result
 				if (mpAttackRegion.mpFaction.IsPlayer)
@@ -510,7 +510,7 @@ public class CBattleHandler
 			}
 			else if (mpDefenceRegion.mnTroops <= 0)
 			{
-				bRolling = true;
+				bBattleOver = true;
 				
 				if (mpAttackRegion.mpFaction.IsPlayer)
 				{
@@ -547,8 +547,8 @@ public class CBattleHandler
 	
 	public void InstantCartelBattle()
 	{
-		bool bRolling = false;
-		while( !bRolling )
+		bool bBattleOver = false;
+		while( !bBattleOver )
 		{
 			GenerateDiceRoll(false);
 			SortDiceRoll();
@@ -557,13 +557,13 @@ public class CBattleHandler
 			{
                 // Defender wins because attacker has 1 troop left                
                 mbBattleResolved = true;
-				bRolling = true;
+				bBattleOver = true;
 			}
 			else if (mpDefenceRegion.mnTroops <= 0)
 			{                
                 // Attacker wins because defender has no troops                
                 mbBattleResolved = true;
-				bRolling = true;
+				bBattleOver = true;
 			}
 			else
 			{
@@ -603,11 +603,11 @@ public class CBattleHandler
 		{
 			pBattlePanel.DeleteTokens();
 			// Battle sim
-			bool bLoop = false;
+			bool bBattleOver = false;
 
 			// The skip button replays the battle from the current troop counts, not from the
 			// start. The troops already lost in animated rounds stay lost.
-			while(!bLoop)
+			while(!bBattleOver)
 			{
 				GenerateDiceRoll(false);
 				SortDiceRoll();
@@ -619,7 +619,7 @@ public class CBattleHandler
 						CSoundManager.PlaySFX(ESFX.SFX_OpLose);
 					}
 					
-					bLoop = true;
+					bBattleOver = true;
 					BattleState = EBattleState.EBattleEnd;
 					pBattlePanel.AddTokens(true);
 				}
@@ -630,7 +630,7 @@ public class CBattleHandler
 						CSoundManager.PlaySFX(ESFX.SFX_OpWin);
 					}
 					
-					bLoop = true;
+					bBattleOver = true;
 					BattleState = EBattleState.EBattleEnd;
 					// The cash reward is granted only when the defender is wiped out.
 					nRewardCash = CGameManager.mpGame.AttackRewardCash();

@@ -147,12 +147,12 @@ public class CBattlePanel : CGameScreen
 	/// </summary>
 	public void DeleteTokens()
 	{
-		GameObject gameObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("AttackingTokens")
+		GameObject pTokenRoot = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("AttackingTokens")
 			.gameObject;
-		UnityEngine.Object.DestroyImmediate(gameObject);
-		gameObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("DefendingTokens")
+		UnityEngine.Object.DestroyImmediate(pTokenRoot);
+		pTokenRoot = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("DefendingTokens")
 			.gameObject;
-		UnityEngine.Object.DestroyImmediate(gameObject);
+		UnityEngine.Object.DestroyImmediate(pTokenRoot);
 	}
 
 	/// <summary>
@@ -161,23 +161,23 @@ public class CBattlePanel : CGameScreen
 	/// </summary>
 	public void AddTokens(bool hidden = false)
 	{
-		GameObject gameObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").gameObject;
+		GameObject pCombatPanel = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").gameObject;
 		// Resources.Load returns null if the prefab path is wrong, and the cast/Instantiate then
 		// fails.
-		GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Components/AttackingTokens"));
-		gameObject2.name = "AttackingTokens";
-		gameObject2.gameObject.transform.parent = gameObject.transform;
-		gameObject2.gameObject.transform.localScale = Vector3.one;
-		gameObject2.gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-		GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Components/DefendingTokens"));
-		gameObject3.name = "DefendingTokens";
-		gameObject3.gameObject.transform.parent = gameObject.transform;
-		gameObject3.gameObject.transform.localScale = Vector3.one;
-		gameObject3.gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+		GameObject pAttackingTokens = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Components/AttackingTokens"));
+		pAttackingTokens.name = "AttackingTokens";
+		pAttackingTokens.transform.parent = pCombatPanel.transform;
+		pAttackingTokens.transform.localScale = Vector3.one;
+		pAttackingTokens.transform.localPosition = Vector3.zero;
+		GameObject pDefendingTokens = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Components/DefendingTokens"));
+		pDefendingTokens.name = "DefendingTokens";
+		pDefendingTokens.transform.parent = pCombatPanel.transform;
+		pDefendingTokens.transform.localScale = Vector3.one;
+		pDefendingTokens.transform.localPosition = Vector3.zero;
 		if (hidden)
 		{
-			gameObject2.SetActiveRecursively(state: false);
-			gameObject3.SetActiveRecursively(state: false);
+			pAttackingTokens.SetActiveRecursively(state: false);
+			pDefendingTokens.SetActiveRecursively(state: false);
 		}
 	}
 
@@ -186,8 +186,8 @@ public class CBattlePanel : CGameScreen
 		// Three attacker slots and two defender slots are built whatever the roll counts are; the
 		// prefabs must hold Attacker01..03 and Defender01..02 or FindChild returns null and the
 		// lookup throws.
-		ushort num = 3;
-		ushort num2 = 2;
+		ushort nAttackSlots = 3;
+		ushort nDefenceSlots = 2;
 		mpConfirmButton = base.transform.FindChild("Anchor - Bottom Right").FindChild("ConfirmBattleButton").gameObject;
 		mpConfirmButton.SetActiveRecursively(state: false);
 		mpSkipBattleButton = base.transform.FindChild("Anchor - Bottom Right").FindChild("SkipBattleButton").gameObject;
@@ -201,126 +201,126 @@ public class CBattlePanel : CGameScreen
 		mpMapStrip.SetActiveRecursively(state: true);
 		mlAttackTokens = new List<SUnitToken>();
 		mlDefenceTokens = new List<SUnitToken>();
-		for (ushort num3 = 0; num3 < num; num3 = (ushort)(num3 + 1))
+		for (ushort nSlot = 0; nSlot < nAttackSlots; nSlot++)
 		{
-			GameObject gameObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("AttackingTokens")
-				.FindChild("Attacker0" + (num3 + 1))
+			GameObject pTokenObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("AttackingTokens")
+				.FindChild("Attacker0" + (nSlot + 1))
 				.FindChild("UnitTokenAttacker")
 				.gameObject;
-			SUnitToken sUnitToken = new SUnitToken();
-			sUnitToken.pSelf = gameObject;
-			sUnitToken.pBloodAnimationSprite = gameObject.transform.FindChild("Blood_Animation_Sprite").GetComponent<UISpriteAnimation>();
+			SUnitToken pAttackToken = new SUnitToken();
+			pAttackToken.pSelf = pTokenObject;
+			pAttackToken.pBloodAnimationSprite = pTokenObject.transform.FindChild("Blood_Animation_Sprite").GetComponent<UISpriteAnimation>();
 			// The blood sprite object is enabled but stopped, so it is ready to Play without first
 			// showing a frame of the splatter.
-			sUnitToken.pBloodAnimationSprite.gameObject.active = true;
-			sUnitToken.pBloodAnimationSprite.Stop();
-			sUnitToken.pAttackFactionColour = gameObject.transform.FindChild("Attack_Faction_Colour").GetComponent<UISprite>();
-			sUnitToken.pBarFactionColour = gameObject.transform.FindChild("Bar_Faction_Colour").GetComponent<UISprite>();
-			sUnitToken.pBonusFactionColour = gameObject.transform.FindChild("Bonus_Faction_Colour").GetComponent<UISprite>();
-			Color color = pAttackRegion.mpFaction.mColourNormal;
-			sUnitToken.pAttackFactionColour.color = color;
-			sUnitToken.pBarFactionColour.color = color;
-			sUnitToken.pBonusFactionColour.color = color;
-			sUnitToken.pTokenImage = gameObject.transform.FindChild("Image_Sprite").GetComponent<UISprite>();
+			pAttackToken.pBloodAnimationSprite.gameObject.active = true;
+			pAttackToken.pBloodAnimationSprite.Stop();
+			pAttackToken.pAttackFactionColour = pTokenObject.transform.FindChild("Attack_Faction_Colour").GetComponent<UISprite>();
+			pAttackToken.pBarFactionColour = pTokenObject.transform.FindChild("Bar_Faction_Colour").GetComponent<UISprite>();
+			pAttackToken.pBonusFactionColour = pTokenObject.transform.FindChild("Bonus_Faction_Colour").GetComponent<UISprite>();
+			Color attackColour = pAttackRegion.mpFaction.mColourNormal;
+			pAttackToken.pAttackFactionColour.color = attackColour;
+			pAttackToken.pBarFactionColour.color = attackColour;
+			pAttackToken.pBonusFactionColour.color = attackColour;
+			pAttackToken.pTokenImage = pTokenObject.transform.FindChild("Image_Sprite").GetComponent<UISprite>();
 			if (pAttackRegion.mpFaction.meFaction == EFaction.F_Police)
 			{
-				sUnitToken.pTokenImage.spriteName = "PoliceUnit";
+				pAttackToken.pTokenImage.spriteName = "PoliceUnit";
 			}
 			else
 			{
-				sUnitToken.pTokenImage.spriteName = "CartelUnit";
+				pAttackToken.pTokenImage.spriteName = "CartelUnit";
 			}
-			sUnitToken.pTokenImage.MakePixelPerfect();
-			sUnitToken.pAttackNumberText = gameObject.transform.FindChild("Attack_Number_Text").GetComponent<UILabel>();
-			sUnitToken.pAttackNumberText.text = "0";
-			sUnitToken.pBonusNumberText = gameObject.transform.FindChild("Bonus_Number_Text").GetComponent<UILabel>();
-			sUnitToken.pBonusNumberText.text = "0";
-			gameObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("AttackingTokens")
-				.FindChild("Attacker0" + (num3 + 1))
+			pAttackToken.pTokenImage.MakePixelPerfect();
+			pAttackToken.pAttackNumberText = pTokenObject.transform.FindChild("Attack_Number_Text").GetComponent<UILabel>();
+			pAttackToken.pAttackNumberText.text = "0";
+			pAttackToken.pBonusNumberText = pTokenObject.transform.FindChild("Bonus_Number_Text").GetComponent<UILabel>();
+			pAttackToken.pBonusNumberText.text = "0";
+			pTokenObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("AttackingTokens")
+				.FindChild("Attacker0" + (nSlot + 1))
 				.gameObject;
-			sUnitToken.pAnimationObject = gameObject;
+			pAttackToken.pAnimationObject = pTokenObject;
 			// An Animation component is added on every setup call. Calling this again on the same
 			// token objects without rebuilding them through DeleteTokens/AddTokens stacks further
 			// components onto the same object.
-			sUnitToken.pTokenInAnimation = gameObject.AddComponent<Animation>();
+			pAttackToken.pTokenInAnimation = pTokenObject.AddComponent<Animation>();
 			// Clips are attached later by AttachAnimationClipsToAllTokens, so nothing should play
 			// on its own before then.
-			sUnitToken.pTokenInAnimation.playAutomatically = false;
+			pAttackToken.pTokenInAnimation.playAutomatically = false;
 			// Missing roll entries become 0, so fewer rolls than slots is allowed. The extra slots
 			// can be hidden with SetTokensState.
-			if (num3 >= plAttackRollValues.Count)
+			if (nSlot >= plAttackRollValues.Count)
 			{
-				sUnitToken.rollValue = 0;
+				pAttackToken.rollValue = 0;
 			}
 			else
 			{
-				sUnitToken.rollValue = plAttackRollValues[num3];
+				pAttackToken.rollValue = plAttackRollValues[nSlot];
 			}
-			mlAttackTokens.Add(sUnitToken);
+			mlAttackTokens.Add(pAttackToken);
 		}
-		for (ushort num4 = 0; num4 < num2; num4 = (ushort)(num4 + 1))
+		for (ushort nSlot = 0; nSlot < nDefenceSlots; nSlot++)
 		{
-			GameObject gameObject2 = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("DefendingTokens")
-				.FindChild("Defender0" + (num4 + 1))
+			GameObject pTokenObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("DefendingTokens")
+				.FindChild("Defender0" + (nSlot + 1))
 				.FindChild("UnitTokenDefender")
 				.gameObject;
-			SUnitToken sUnitToken2 = new SUnitToken();
-			sUnitToken2.pSelf = gameObject2;
-			sUnitToken2.pBloodAnimationSprite = gameObject2.transform.FindChild("Blood_Animation_Sprite").GetComponent<UISpriteAnimation>();
-			sUnitToken2.pBloodAnimationSprite.gameObject.active = true;
-			sUnitToken2.pBloodAnimationSprite.Stop();
-			sUnitToken2.pAttackFactionColour = gameObject2.transform.FindChild("Attack_Faction_Colour").GetComponent<UISprite>();
-			sUnitToken2.pBarFactionColour = gameObject2.transform.FindChild("Bar_Faction_Colour").GetComponent<UISprite>();
-			sUnitToken2.pBonusFactionColour = gameObject2.transform.FindChild("Bonus_Faction_Colour").GetComponent<UISprite>();
-			Color color2 = pDefenceRegion.mpFaction.mColourNormal;
-			sUnitToken2.pAttackFactionColour.color = color2;
-			sUnitToken2.pBarFactionColour.color = color2;
-			sUnitToken2.pBonusFactionColour.color = color2;
-			sUnitToken2.pTokenImage = gameObject2.transform.FindChild("Image_Sprite").GetComponent<UISprite>();
+			SUnitToken pDefenceToken = new SUnitToken();
+			pDefenceToken.pSelf = pTokenObject;
+			pDefenceToken.pBloodAnimationSprite = pTokenObject.transform.FindChild("Blood_Animation_Sprite").GetComponent<UISpriteAnimation>();
+			pDefenceToken.pBloodAnimationSprite.gameObject.active = true;
+			pDefenceToken.pBloodAnimationSprite.Stop();
+			pDefenceToken.pAttackFactionColour = pTokenObject.transform.FindChild("Attack_Faction_Colour").GetComponent<UISprite>();
+			pDefenceToken.pBarFactionColour = pTokenObject.transform.FindChild("Bar_Faction_Colour").GetComponent<UISprite>();
+			pDefenceToken.pBonusFactionColour = pTokenObject.transform.FindChild("Bonus_Faction_Colour").GetComponent<UISprite>();
+			Color defenceColour = pDefenceRegion.mpFaction.mColourNormal;
+			pDefenceToken.pAttackFactionColour.color = defenceColour;
+			pDefenceToken.pBarFactionColour.color = defenceColour;
+			pDefenceToken.pBonusFactionColour.color = defenceColour;
+			pDefenceToken.pTokenImage = pTokenObject.transform.FindChild("Image_Sprite").GetComponent<UISprite>();
 			if (pDefenceRegion.mpFaction.meFaction == EFaction.F_Police)
 			{
-				sUnitToken2.pTokenImage.spriteName = "PoliceUnit";
+				pDefenceToken.pTokenImage.spriteName = "PoliceUnit";
 			}
 			else
 			{
-				sUnitToken2.pTokenImage.spriteName = "CartelUnit";
+				pDefenceToken.pTokenImage.spriteName = "CartelUnit";
 			}
-			sUnitToken2.pTokenImage.MakePixelPerfect();
-			sUnitToken2.pAttackNumberText = gameObject2.transform.FindChild("Attack_Number_Text").GetComponent<UILabel>();
-			sUnitToken2.pAttackNumberText.text = "0";
-			sUnitToken2.pBonusNumberText = gameObject2.transform.FindChild("Bonus_Number_Text").GetComponent<UILabel>();
-			sUnitToken2.pBonusNumberText.text = "0";
-			gameObject2 = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("DefendingTokens")
-				.FindChild("Defender0" + (num4 + 1))
+			pDefenceToken.pTokenImage.MakePixelPerfect();
+			pDefenceToken.pAttackNumberText = pTokenObject.transform.FindChild("Attack_Number_Text").GetComponent<UILabel>();
+			pDefenceToken.pAttackNumberText.text = "0";
+			pDefenceToken.pBonusNumberText = pTokenObject.transform.FindChild("Bonus_Number_Text").GetComponent<UILabel>();
+			pDefenceToken.pBonusNumberText.text = "0";
+			pTokenObject = base.transform.FindChild("Anchor - Center").FindChild("CombatPanel").FindChild("DefendingTokens")
+				.FindChild("Defender0" + (nSlot + 1))
 				.gameObject;
-			sUnitToken2.pAnimationObject = gameObject2;
-			sUnitToken2.pTokenInAnimation = gameObject2.AddComponent<Animation>();
-			sUnitToken2.pTokenInAnimation.playAutomatically = false;
-			if (num4 >= plDefenceRollValues.Count)
+			pDefenceToken.pAnimationObject = pTokenObject;
+			pDefenceToken.pTokenInAnimation = pTokenObject.AddComponent<Animation>();
+			pDefenceToken.pTokenInAnimation.playAutomatically = false;
+			if (nSlot >= plDefenceRollValues.Count)
 			{
-				sUnitToken2.rollValue = 0;
+				pDefenceToken.rollValue = 0;
 			}
 			else
 			{
-				sUnitToken2.rollValue = plDefenceRollValues[num4];
+				pDefenceToken.rollValue = plDefenceRollValues[nSlot];
 			}
-			mlDefenceTokens.Add(sUnitToken2);
+			mlDefenceTokens.Add(pDefenceToken);
 		}
-		GameObject gameObject3 = base.transform.FindChild("Anchor - Left").FindChild("AttackerInfo").gameObject;
+		GameObject pParent = base.transform.FindChild("Anchor - Left").FindChild("AttackerInfo").gameObject;
 		pAttackInformation = default(SInformation);
 		if (pAttackRegion.mpFaction.meFaction == EFaction.F_Police)
 		{
-			pAttackInformation.pFactionCharacterSprite = gameObject3.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
+			pAttackInformation.pFactionCharacterSprite = pParent.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
 			pAttackInformation.pFactionCharacterSprite.spriteName = "FactionPoliceCharacter";
 			pAttackInformation.pFactionCharacterSprite.MakePixelPerfect();
 		}
 		else
 		{
-			pAttackInformation.pFactionCharacterSprite = gameObject3.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
+			pAttackInformation.pFactionCharacterSprite = pParent.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
 			pAttackInformation.pFactionCharacterSprite.spriteName = "FactionCartelCharacter";
 			pAttackInformation.pFactionCharacterSprite.MakePixelPerfect();
 		}
-		pAttackInformation.pNumberBlockText = gameObject3.transform.FindChild("TroopNumber").GetComponent<UILabel>();
+		pAttackInformation.pNumberBlockText = pParent.transform.FindChild("TroopNumber").GetComponent<UILabel>();
 		// The attacker figure is troops minus one, so a region holding 5 troops shows "04". One
 		// troop stays behind in the attacking region. Values under ten are padded to two digits,
 		// but a negative result such as -1 becomes "0-1".
@@ -334,43 +334,43 @@ public class CBattlePanel : CGameScreen
 		// The region sprite is scaled so its larger side fits 20% of the camera pixel size. For a
 		// 100x50 sprite and a size of 600, the target is 120, the factors are 1.2 and 2.4, and the
 		// smaller one, 1.2, is used on both axes, giving 120x60 with the aspect ratio kept.
-		float num5 = CUIManager.CameraPixelSize * 0.2f;
-		float num6 = num5 / localScale.x;
-		float num7 = num5 / localScale.y;
+		float fTargetSize = CUIManager.CameraPixelSize * 0.2f;
+		float fFactor = fTargetSize / localScale.x;
+		float fFactorY = fTargetSize / localScale.y;
 		Debug.Log("Before Sprite x: " + localScale.x + " y: " + localScale.y);
 		Debug.Log("Screen height: " + CUIManager.CameraPixelSize);
-		Debug.Log("Target height: " + num5);
-		Debug.Log("Factor: x: " + num6 + " y: " + num7);
+		Debug.Log("Target height: " + fTargetSize);
+		Debug.Log("Factor: x: " + fFactor + " y: " + fFactorY);
 		// Taking the smaller factor makes the tighter axis decide the scale, so neither side goes
 		// past the target.
-		if (num7 < num6)
+		if (fFactorY < fFactor)
 		{
-			num6 = num7;
+			fFactor = fFactorY;
 		}
-		localScale *= num6;
+		localScale *= fFactor;
 		Debug.Log("After Sprite x: " + localScale.x + " y: " + localScale.y);
 		pAttackInformation.pRegionSprite.gameObject.transform.localScale = localScale;
-		pAttackInformation.pRegionNameText = gameObject3.transform.FindChild("RegionNameText").GetComponent<UILabel>();
+		pAttackInformation.pRegionNameText = pParent.transform.FindChild("RegionNameText").GetComponent<UILabel>();
 		pAttackInformation.pRegionNameText.text = pAttackRegion.gameObject.name;
 		pAttackInformation.pHeader = base.transform.FindChild("Anchor - Left").FindChild("AttackerInfo").FindChild("Background")
 			.FindChild("Header")
 			.GetComponent<UISprite>();
 		pAttackInformation.pHeader.color = pAttackRegion.mpRegionCPanel.transform.FindChild("Region-Colour").GetComponent<UISprite>().color;
-		gameObject3 = base.transform.FindChild("Anchor - Right").FindChild("DefenderInfo").gameObject;
+		pParent = base.transform.FindChild("Anchor - Right").FindChild("DefenderInfo").gameObject;
 		pDefenceInformation = default(SInformation);
 		if (pDefenceRegion.mpFaction.meFaction == EFaction.F_Police)
 		{
-			pDefenceInformation.pFactionCharacterSprite = gameObject3.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
+			pDefenceInformation.pFactionCharacterSprite = pParent.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
 			pDefenceInformation.pFactionCharacterSprite.spriteName = "FactionPoliceCharacter";
 			pDefenceInformation.pFactionCharacterSprite.MakePixelPerfect();
 		}
 		else
 		{
-			pDefenceInformation.pFactionCharacterSprite = gameObject3.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
+			pDefenceInformation.pFactionCharacterSprite = pParent.transform.FindChild("FactionCharacterSprite").GetComponent<UISprite>();
 			pDefenceInformation.pFactionCharacterSprite.spriteName = "FactionCartelCharacter";
 			pDefenceInformation.pFactionCharacterSprite.MakePixelPerfect();
 		}
-		pDefenceInformation.pNumberBlockText = gameObject3.transform.FindChild("TroopNumber").GetComponent<UILabel>();
+		pDefenceInformation.pNumberBlockText = pParent.transform.FindChild("TroopNumber").GetComponent<UILabel>();
 		pDefenceInformation.pNumberBlockText.text = ((pDefenceRegion.mnTroops >= 10) ? pDefenceRegion.mnTroops.ToString() : ("0" + pDefenceRegion.mnTroops));
 		pDefenceInformation.pRegionSprite = base.transform.FindChild("Anchor - Right").FindChild("DefenderInfo").FindChild("FactionRegionSprite")
 			.GetComponent<UISprite>();
@@ -378,16 +378,16 @@ public class CBattlePanel : CGameScreen
 		pDefenceInformation.pRegionSprite.color = pDefenceRegion.mpRegionCPanel.transform.FindChild("Region-Colour").GetComponent<UISprite>().color;
 		pDefenceInformation.pRegionSprite.MakePixelPerfect();
 		localScale = pDefenceInformation.pRegionSprite.transform.localScale;
-		num5 = CUIManager.CameraPixelSize * 0.2f;
-		num6 = num5 / localScale.x;
-		num7 = num5 / localScale.y;
-		if (num7 < num6)
+		fTargetSize = CUIManager.CameraPixelSize * 0.2f;
+		fFactor = fTargetSize / localScale.x;
+		fFactorY = fTargetSize / localScale.y;
+		if (fFactorY < fFactor)
 		{
-			num6 = num7;
+			fFactor = fFactorY;
 		}
-		localScale *= num6;
+		localScale *= fFactor;
 		pDefenceInformation.pRegionSprite.gameObject.transform.localScale = localScale;
-		pDefenceInformation.pRegionNameText = gameObject3.transform.FindChild("RegionNameText").GetComponent<UILabel>();
+		pDefenceInformation.pRegionNameText = pParent.transform.FindChild("RegionNameText").GetComponent<UILabel>();
 		pDefenceInformation.pRegionNameText.text = pDefenceRegion.gameObject.name;
 		pDefenceInformation.pHeader = base.transform.FindChild("Anchor - Right").FindChild("DefenderInfo").FindChild("Background")
 			.FindChild("Header")
@@ -402,20 +402,20 @@ public class CBattlePanel : CGameScreen
 		// The shown bonus is the faction's temporary attack value, plus the region bonus only when
 		// the region's bonus type is attack. A defence-type bonus on the attacking region is not
 		// counted here.
-		int num8 = pAttackRegion.mpFaction.mnTempAttack + ((pAttackRegion.meBonusRegion == ERegionBonus.RB_Attack) ? (int)pAttackRegion.mnBonusAmount : 0);
+		int nAttackBonus = pAttackRegion.mpFaction.mnTempAttack + ((pAttackRegion.meBonusRegion == ERegionBonus.RB_Attack) ? (int)pAttackRegion.mnBonusAmount : 0);
 		// Only a defence-type region bonus adds to the defender's figure, on top of the faction's
 		// temporary defence.
-		int num9 = pDefenceRegion.mpFaction.mnTempDefence + ((pDefenceRegion.meBonusRegion == ERegionBonus.RB_Defence) ? (int)pDefenceRegion.mnBonusAmount : 0);
+		int nDefenceBonus = pDefenceRegion.mpFaction.mnTempDefence + ((pDefenceRegion.meBonusRegion == ERegionBonus.RB_Defence) ? (int)pDefenceRegion.mnBonusAmount : 0);
 		// Zero and positive values get a "+" prefix, so 0 shows as "+0". Negative values keep
 		// their own "-".
-		mpAttackBonusNumber.text = ((num8 >= 0) ? ("+" + num8) : num8.ToString());
-		mpDefenceBonusNumber.text = ((num9 >= 0) ? ("+" + num9) : num9.ToString());
-		gameObject3 = base.transform.FindChild("Anchor - Center").FindChild("BattleOutcome").gameObject;
-		pPoliceBattleOutcome.pSelf = gameObject3;
-		pPoliceBattleOutcome.pAmountlossLabel = gameObject3.transform.FindChild("AmountLoss_Label").gameObject;
-		pPoliceBattleOutcome.pAmountWinLabel = gameObject3.transform.FindChild("AmountWin_Label").gameObject;
-		pPoliceBattleOutcome.pPoliceDefeatSprite = gameObject3.transform.FindChild("PoliceDefeat_Sprite").gameObject;
-		pPoliceBattleOutcome.pPoliceVictorySprite = gameObject3.transform.FindChild("PoliceVictory_Sprite").gameObject;
+		mpAttackBonusNumber.text = ((nAttackBonus >= 0) ? ("+" + nAttackBonus) : nAttackBonus.ToString());
+		mpDefenceBonusNumber.text = ((nDefenceBonus >= 0) ? ("+" + nDefenceBonus) : nDefenceBonus.ToString());
+		pParent = base.transform.FindChild("Anchor - Center").FindChild("BattleOutcome").gameObject;
+		pPoliceBattleOutcome.pSelf = pParent;
+		pPoliceBattleOutcome.pAmountlossLabel = pParent.transform.FindChild("AmountLoss_Label").gameObject;
+		pPoliceBattleOutcome.pAmountWinLabel = pParent.transform.FindChild("AmountWin_Label").gameObject;
+		pPoliceBattleOutcome.pPoliceDefeatSprite = pParent.transform.FindChild("PoliceDefeat_Sprite").gameObject;
+		pPoliceBattleOutcome.pPoliceVictorySprite = pParent.transform.FindChild("PoliceVictory_Sprite").gameObject;
 		// The outcome panel starts hidden; only ShowPoliceBattleOutcome turns it back on.
 		pPoliceBattleOutcome.pSelf.SetActiveRecursively(state: false);
 	}
@@ -497,26 +497,26 @@ public class CBattlePanel : CGameScreen
 	/// Only indices 0 and 1 are handled; any other ID does nothing. The splatter is moved to x=55
 	/// before it plays.
 	/// </summary>
-	public void PlayBloodSplatterAnimationOnDefenceToken(int eDefenceTroopID, UISpriteAnimation.OnAnimationEnd onAnimationEnd = null)
+	public void PlayBloodSplatterAnimationOnDefenceToken(int nTokenID, UISpriteAnimation.OnAnimationEnd onAnimationEnd = null)
 	{
-		switch (eDefenceTroopID)
+		switch (nTokenID)
 		{
 		case 0:
 		{
-			SUnitToken sUnitToken2 = mlDefenceTokens[0];
-			sUnitToken2.pBloodAnimationSprite.transform.localPosition = new Vector3(55f, 0f, 0f);
-			sUnitToken2.pBloodAnimationSprite.Play();
+			SUnitToken pToken = mlDefenceTokens[0];
+			pToken.pBloodAnimationSprite.transform.localPosition = new Vector3(55f, 0f, 0f);
+			pToken.pBloodAnimationSprite.Play();
 			// The callback is assigned after Play, which works as long as Play does not end the
 			// animation within the same call.
-			sUnitToken2.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
+			pToken.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
 			break;
 		}
 		case 1:
 		{
-			SUnitToken sUnitToken = mlDefenceTokens[1];
-			sUnitToken.pBloodAnimationSprite.transform.localPosition = new Vector3(55f, 0f, 0f);
-			sUnitToken.pBloodAnimationSprite.Play();
-			sUnitToken.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
+			SUnitToken pToken = mlDefenceTokens[1];
+			pToken.pBloodAnimationSprite.transform.localPosition = new Vector3(55f, 0f, 0f);
+			pToken.pBloodAnimationSprite.Play();
+			pToken.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
 			break;
 		}
 		}
@@ -526,31 +526,31 @@ public class CBattlePanel : CGameScreen
 	/// Attack tokens 0 and 1 get the splatter at x=-55. Token 2 plays from whatever position it
 	/// already has; any other ID does nothing.
 	/// </summary>
-	public void PlayBloodSplatterAnimationOnAttackToken(int eAttackTroopID, UISpriteAnimation.OnAnimationEnd onAnimationEnd = null)
+	public void PlayBloodSplatterAnimationOnAttackToken(int nTokenID, UISpriteAnimation.OnAnimationEnd onAnimationEnd = null)
 	{
-		switch (eAttackTroopID)
+		switch (nTokenID)
 		{
 		case 0:
 		{
-			SUnitToken sUnitToken2 = mlAttackTokens[0];
-			sUnitToken2.pBloodAnimationSprite.transform.localPosition = new Vector3(-55f, 0f, 0f);
-			sUnitToken2.pBloodAnimationSprite.Play();
-			sUnitToken2.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
+			SUnitToken pToken = mlAttackTokens[0];
+			pToken.pBloodAnimationSprite.transform.localPosition = new Vector3(-55f, 0f, 0f);
+			pToken.pBloodAnimationSprite.Play();
+			pToken.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
 			break;
 		}
 		case 1:
 		{
-			SUnitToken sUnitToken = mlAttackTokens[1];
-			sUnitToken.pBloodAnimationSprite.transform.localPosition = new Vector3(-55f, 0f, 0f);
-			sUnitToken.pBloodAnimationSprite.Play();
-			sUnitToken.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
+			SUnitToken pToken = mlAttackTokens[1];
+			pToken.pBloodAnimationSprite.transform.localPosition = new Vector3(-55f, 0f, 0f);
+			pToken.pBloodAnimationSprite.Play();
+			pToken.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
 			break;
 		}
 		case 2:
 		{
-			SUnitToken sUnitToken3 = mlAttackTokens[2];
-			sUnitToken3.pBloodAnimationSprite.Play();
-			sUnitToken3.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
+			SUnitToken pToken = mlAttackTokens[2];
+			pToken.pBloodAnimationSprite.Play();
+			pToken.pBloodAnimationSprite.onAnimationEnd = onAnimationEnd;
 			break;
 		}
 		}
@@ -608,13 +608,13 @@ public class CBattlePanel : CGameScreen
 
 	public void AnimateAllTokens()
 	{
-		for (ushort num = 0; num < mlAttackTokens.Count; num = (ushort)(num + 1))
+		for (ushort nToken = 0; nToken < mlAttackTokens.Count; nToken++)
 		{
-			AnimateToken(ETokenType.EAttackToken, num);
+			AnimateToken(ETokenType.EAttackToken, nToken);
 		}
-		for (ushort num2 = 0; num2 < mlDefenceTokens.Count; num2 = (ushort)(num2 + 1))
+		for (ushort nToken = 0; nToken < mlDefenceTokens.Count; nToken++)
 		{
-			AnimateToken(ETokenType.EDefenceToken, num2);
+			AnimateToken(ETokenType.EDefenceToken, nToken);
 		}
 	}
 
@@ -624,17 +624,15 @@ public class CBattlePanel : CGameScreen
 	/// </summary>
 	public void AttachAnimationClipsToAllTokens()
 	{
-		for (ushort num = 0; num < mlAttackTokens.Count; num = (ushort)(num + 1))
+		for (ushort nToken = 0; nToken < mlAttackTokens.Count; nToken++)
 		{
-			Animation pTokenInAnimation = mlAttackTokens[num].pTokenInAnimation;
-			pTokenInAnimation.AddClip(Resources.Load("Animations/Token Animations/AttackTokens_In" + (num + 1)) as AnimationClip, "AttackTokens_In" + (num + 1));
-			mlAttackTokens[num].pClipName = "AttackTokens_In" + (num + 1);
+			mlAttackTokens[nToken].pTokenInAnimation.AddClip(Resources.Load("Animations/Token Animations/AttackTokens_In" + (nToken + 1)) as AnimationClip, "AttackTokens_In" + (nToken + 1));
+			mlAttackTokens[nToken].pClipName = "AttackTokens_In" + (nToken + 1);
 		}
-		for (ushort num2 = 0; num2 < mlDefenceTokens.Count; num2 = (ushort)(num2 + 1))
+		for (ushort nToken = 0; nToken < mlDefenceTokens.Count; nToken++)
 		{
-			Animation pTokenInAnimation2 = mlDefenceTokens[num2].pTokenInAnimation;
-			pTokenInAnimation2.AddClip(Resources.Load("Animations/Token Animations/DefenceTokens_In" + (num2 + 1)) as AnimationClip, "DefenceTokens_In" + (num2 + 1));
-			mlDefenceTokens[num2].pClipName = "DefenceTokens_In" + (num2 + 1);
+			mlDefenceTokens[nToken].pTokenInAnimation.AddClip(Resources.Load("Animations/Token Animations/DefenceTokens_In" + (nToken + 1)) as AnimationClip, "DefenceTokens_In" + (nToken + 1));
+			mlDefenceTokens[nToken].pClipName = "DefenceTokens_In" + (nToken + 1);
 		}
 	}
 }
