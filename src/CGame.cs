@@ -564,9 +564,9 @@ public class CGame
 	{
 		// The list is not cleared here, so it keeps destroyed references until it is reset
 		// elsewhere.
-		foreach (GameObject i in mlMissionIcons)
+		foreach (GameObject icon in mlMissionIcons)
 		{
-			GameObject.DestroyImmediate(i);
+			GameObject.DestroyImmediate(icon);
 		}
 	}
 	

@@ -66,8 +66,8 @@ public class CGameEvent : CGame
                 CUIManager.HideOverlay("EventInfo");
 
                 mpAttackRegionInfo.SetRegionInfo(value);
-                selectorPos.x = mpAttackRegion.mpTroop.gameObject.transform.position.x;
-                selectorPos.y = mpAttackRegion.mpTroop.gameObject.transform.position.y;
+                selectorPos.x = mpAttackRegion.mpTroop.transform.position.x;
+                selectorPos.y = mpAttackRegion.mpTroop.transform.position.y;
 
                 // A hidden selector jumps straight to the target. A visible one is eased there by
                 // Update.
@@ -116,8 +116,8 @@ public class CGameEvent : CGame
                 // Only selectorPos is moved here. Update slides the selector from the attack
                 // region to the defend region.
                 mpSelector.alpha = 1;
-                selectorPos.x = mpDefendRegion.mpTroop.gameObject.transform.position.x;
-                selectorPos.y = mpDefendRegion.mpTroop.gameObject.transform.position.y;
+                selectorPos.x = mpDefendRegion.mpTroop.transform.position.x;
+                selectorPos.y = mpDefendRegion.mpTroop.transform.position.y;
             }
             else
             {
@@ -138,8 +138,8 @@ public class CGameEvent : CGame
     {
         base.Initialise();
 
-        GameObject package = Resources.Load("Prefabs/Gameplay") as GameObject;
-        mpMap = Object.Instantiate(package) as GameObject;
+        GameObject prefab = Resources.Load("Prefabs/Gameplay") as GameObject;
+        mpMap = Object.Instantiate(prefab) as GameObject;
         mpMap.transform.parent = GameObject.Find("UI Root (2D)").transform;
         mpMap.transform.localScale = Vector3.one;
         // The large z pushes the map behind the other UI in the "UI Root (2D)" hierarchy.
@@ -349,10 +349,10 @@ public class CGameEvent : CGame
         // from source to target.
         foreach (GameObject next in mlLineRenderers)
         {
-            LineRenderer temp = next.GetComponent<LineRenderer>();
-            Vector2 offset = temp.material.mainTextureOffset;
+            LineRenderer pRenderer = next.GetComponent<LineRenderer>();
+            Vector2 offset = pRenderer.material.mainTextureOffset;
             offset.x -= Time.deltaTime * 1;
-            temp.material.mainTextureOffset = offset;
+            pRenderer.material.mainTextureOffset = offset;
         }
 
         if(mpSelector != null)
@@ -1142,13 +1142,13 @@ public class CGameEvent : CGame
                 int cost = mpStats.AffairsCost * (mnTroopChange + 1);
                 // The previewed corruption can drop below 0 at the last purchase, so the display
                 // clamps it at 0. DeployConfirm clamps the real value in the same way.
-                int affair = mnCorruption - (mnTroopChange + 1) * mpStats.AffairsCorruption;
+                int previewCorruption = mnCorruption - (mnTroopChange + 1) * mpStats.AffairsCorruption;
                 if (FactionCash - cost >= 0)
                 {
                     mnTroopChange++;
                     mnMoneyTemp = FactionCash - cost;
                     pUIScreen.SetMoney(mnMoneyTemp, mnTroopChange != 0);
-                    pUIScreen.SetCorruption(affair > 0 ? affair : 0, mnTroopChange != 0);
+                    pUIScreen.SetCorruption(previewCorruption > 0 ? previewCorruption : 0, mnTroopChange != 0);
 
                     CUIManager.GetOverlay("ActionInfo").GetComponent<CActionInfoPanel>().SetCost(cost);
                 }
@@ -1241,10 +1241,10 @@ public class CGameEvent : CGame
                 // mnTroopChange is already decremented, so the total is for the purchases that
                 // remain.
                 int cost = pMpStats.AffairsCost * mnTroopChange;
-                int affair = mnCorruption - mnTroopChange * pMpStats.AffairsCorruption;
+                int previewCorruption = mnCorruption - mnTroopChange * pMpStats.AffairsCorruption;
                 mnMoneyTemp = FactionCash - cost;
                 pUIScreen.SetMoney(mnMoneyTemp, mnTroopChange != 0);
-                pUIScreen.SetCorruption(affair, mnTroopChange != 0);
+                pUIScreen.SetCorruption(previewCorruption, mnTroopChange != 0);
                 CUIManager.GetOverlay("ActionInfo").GetComponent<CActionInfoPanel>().SetCost(cost);
             }
         }
@@ -1440,9 +1440,9 @@ public class CGameEvent : CGame
                         // the player's own. Otherwise it is cleared.
                         if (mpAttackRegion.mpFaction == mpCurrentFaction)
                         {
-                            List<CRegion> hardMoved = mpAttackRegion.GetOwnRegionConnections();
-                            hardMoved.Add(mpAttackRegion);
-                            SetActiveRegions(hardMoved);
+                            List<CRegion> active = mpAttackRegion.GetOwnRegionConnections();
+                            active.Add(mpAttackRegion);
+                            SetActiveRegions(active);
                             GetLines(mpAttackRegion, true);
                         }
                         else
@@ -1701,15 +1701,15 @@ public class CGameEvent : CGame
             {
                 CRegion pRegion = mlMissionRegions[0];
 
-                GameObject res = Resources.Load("Prefabs/EffectIcon") as GameObject;
-                GameObject obj = Object.Instantiate(res) as GameObject;
+                GameObject prefab = Resources.Load("Prefabs/EffectIcon") as GameObject;
+                GameObject icon = Object.Instantiate(prefab) as GameObject;
                 // The prefab's own local offset is read before reparenting and restored
                 // afterwards, so the icon sits at that offset from the troop marker.
-                Vector3 localPos = obj.transform.localPosition;
-                obj.transform.parent = pRegion.mpTroop.gameObject.transform;
-                obj.transform.localPosition = Vector3.zero;
-                obj.transform.localPosition = localPos;
-                mlMissionIcons.Add(obj);
+                Vector3 localPos = icon.transform.localPosition;
+                icon.transform.parent = pRegion.mpTroop.transform;
+                icon.transform.localPosition = Vector3.zero;
+                icon.transform.localPosition = localPos;
+                mlMissionIcons.Add(icon);
             }
 
             CFaction pFaction = mlMissionFactions.Count > 0 ? mlMissionFactions[0] : null;
@@ -2173,8 +2173,8 @@ public class CGameEvent : CGame
                     // adds them to every owned region.
                     if (pReward.Region == "Random")
                     {
-                        CRegion reward = mpCurrentFaction.mlFactionRegions[NGUITools.RandomRange(0, mpCurrentFaction.mlFactionRegions.Count - 1)];
-                        reward.AddTroops(pReward.RewardValue);
+                        CRegion rewardRegion = mpCurrentFaction.mlFactionRegions[NGUITools.RandomRange(0, mpCurrentFaction.mlFactionRegions.Count - 1)];
+                        rewardRegion.AddTroops(pReward.RewardValue);
                     }
                     else
                     {
