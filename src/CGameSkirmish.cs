@@ -153,12 +153,12 @@ public class CGameSkirmish : CGameEvent
                                             CGameManager.mpGame.UIScreen.SetEndPhaseButtonState(false);
                                             CUIManager.ShowOverlay("Confirm", 0.2f);
                                             
-                                            CConfirmPanel cCon = (CConfirmPanel)CUIManager.GetOverlayScript("Confirm");
+                                            CConfirmPanel cConfirm = (CConfirmPanel)CUIManager.GetOverlayScript("Confirm");
 
                                             if(FactionCash - nCost < 0){
-                                                cCon.SetConfirmButtonState(false);
+                                                cConfirm.SetConfirmButtonState(false);
                                             }else{
-                                                cCon.SetConfirmButtonState(true);
+                                                cConfirm.SetConfirmButtonState(true);
                                             }
                                             
                                             CUIManager.GetOverlay("ActionInfo").GetComponent<CActionInfoPanel>().SetCost(nCost);
@@ -281,39 +281,39 @@ public class CGameSkirmish : CGameEvent
                 } else {
                     
                     // get all regions
-                    List<CRegion> cFactionFilter = new List<CRegion> ();
+                    List<CRegion> cAttackRegions = new List<CRegion> ();
                     foreach (CRegion pRegion in mpCurrentFaction.mlFactionRegions) {
                         // Only regions with more than one troop can attack, because a region must
                         // keep at least one troop after a win.
                         if (pRegion.mnTroops > 1) {
-                            cFactionFilter.Add (pRegion);
+                            cAttackRegions.Add (pRegion);
                         }
                     }
                     
                     // find region handicap
-                    float fSelect = 0;           
-                    CRegion cBestA = null;
-                    CRegion cBestB = null;
+                    float fBestRatio = 0;           
+                    CRegion cBestAttack = null;
+                    CRegion cBestDefend = null;
 
-                    foreach (CRegion pRegion in cFactionFilter) {
+                    foreach (CRegion pRegion in cAttackRegions) {
                         foreach (CRegion cConn in pRegion.mpConnectedRegions) {
                             if (pRegion.mpFaction.meFaction != cConn.mpFaction.meFaction) {
                                 // Picks the pair with the highest attacker-to-defender troop
                                 // ratio. With 6 attacking troops against 2 defenders the ratio is
                                 // 3, which beats 5 against 3 (about 1.67). If cConn.mnTroops is 0
                                 // the float division gives infinity, so that pair wins.
-                                float f = (float)pRegion.mnTroops / (float)cConn.mnTroops;
-                                if (f > fSelect) {
-                                    fSelect = f;
-                                    cBestA = pRegion;
-                                    cBestB = cConn;
+                                float fRatio = (float)pRegion.mnTroops / (float)cConn.mnTroops;
+                                if (fRatio > fBestRatio) {
+                                    fBestRatio = fRatio;
+                                    cBestAttack = pRegion;
+                                    cBestDefend = cConn;
                                 }
                             }
                         }
                     }
 
-                    AttackRegion = cBestA;
-                    DefendRegion = cBestB;
+                    AttackRegion = cBestAttack;
+                    DefendRegion = cBestDefend;
 
                     if (AttackRegion != null && DefendRegion != null) {
                         AttackRegion.RegionSelected = true;
@@ -351,8 +351,8 @@ public class CGameSkirmish : CGameEvent
                         DefendRegion.SetTroops (1);
                         AttackRegion.RemoveTroops (1);
 
-                        CFaction cFactionA = AttackRegion.mpFaction;
-                        CFaction cFactionB = DefendRegion.mpFaction;
+                        CFaction cAttacker = AttackRegion.mpFaction;
+                        CFaction cDefender = DefendRegion.mpFaction;
                         // The old owners are captured first because SetNewFaction changes
                         // DefendRegion.mpFaction. The region count checks below need the loser's
                         // count after the capture.
@@ -361,14 +361,14 @@ public class CGameSkirmish : CGameEvent
                         // A faction with no regions left is out of the game. If it is the player,
                         // the game is lost. Otherwise the game is won only when the attacker,
                         // whoever it is, now holds every region.
-                        if(cFactionB.mlFactionRegions.Count == 0 ){
-                            if(cFactionB.IsPlayer){
+                        if(cDefender.mlFactionRegions.Count == 0 ){
+                            if(cDefender.IsPlayer){
                                 CGameManager.ExitGame();
                                 CUIManager.SetActiveScreen("GameOver", 0, 0, false, true);
                                 CUIManager.GetScreen("GameOver").GetComponent<CGameOverScreen>().SetSkirmishEndgame(false);
                                 return;
                             }else {
-                                if(cFactionA.mlFactionRegions.Count == mlRegions.Count){
+                                if(cAttacker.mlFactionRegions.Count == mlRegions.Count){
                                     CGameManager.ExitGame();
                                     CUIManager.SetActiveScreen("GameOver", 0, 0, false, false);
                                     CUIManager.GetScreen("GameOver").GetComponent<CGameOverScreen>().SetSkirmishEndgame(true);
@@ -377,7 +377,7 @@ public class CGameSkirmish : CGameEvent
                                     return;
                                 }
                                 // The beaten faction leaves the turn order.
-                                RemoveActiveFaction(cFactionB);
+                                RemoveActiveFaction(cDefender);
                             }
                         }
                         
@@ -528,11 +528,10 @@ public class CGameSkirmish : CGameEvent
                 }
             }
         } else {
-            GameStats cStats = CGame.mpStats;
             if (meBudgetState == EBudgetState.BS_Affairs) {
                 // Each bribe reduces corruption by AffairsCorruption. Another bribe is allowed
                 // only while corruption after the current ones is still above 0.
-                if (mnCorruption - mnTroopChange * cStats.AffairsCorruption > 0) {
+                if (mnCorruption - mnTroopChange * CGame.mpStats.AffairsCorruption > 0) {
                     // The cost is linear in the number of bribes. With AffairsCost 20 and 2 bribes
                     // already pending, three bribes total 60.
                     int nCost = CGame.mpStats.AffairsCost * (mnTroopChange + 1);
@@ -867,8 +866,8 @@ public class CGameSkirmish : CGameEvent
                 }
                 
                 // Only regions under fog of war can be targeted for intel.
-                List<CRegion> list = mlRegions.FindAll(delegate(CRegion r){return r.RegionFOW;});
-                SetActiveRegions(list);
+                List<CRegion> cFogRegions = mlRegions.FindAll(delegate(CRegion r){return r.RegionFOW;});
+                SetActiveRegions(cFogRegions);
                 break;
             default:
                 ClearSelection ();
@@ -985,11 +984,11 @@ public class CGameSkirmish : CGameEvent
                     }
                     
                     int missionMoney = 0;
-                    string eventObjective = string.Empty;
+                    string missionRewardText = string.Empty;
 
                     if (missionComplete && mpCurrentMission.Reward.RewardType.Equals ("Money")) {
                         missionMoney += mpCurrentMission.Reward.RewardValue;
-                        eventObjective = mpCurrentMission.Reward.Text;
+                        missionRewardText = mpCurrentMission.Reward.Text;
                     }
 
                     int total = regionsIncome + eventMoney + missionMoney;
@@ -1010,28 +1009,28 @@ public class CGameSkirmish : CGameEvent
                         regionLossText = CLocalisationManager.GetText ("Operations_Report_NoOfficers_Lowest", CLocalisationManager.ETextType.EAllText);
                     }
                     
-                    string addText = string.Empty;
+                    string summaryText = string.Empty;
                     
                     if (missionComplete) {
-                        addText = mpCurrentMission.Reward.Text;
+                        summaryText = mpCurrentMission.Reward.Text;
                         
                         CFaction cFaction = mlMissionFactions.Count > 0 ? mlMissionFactions[0] : null;                        
                         CRegion cRegion = mlMissionRegions.Count > 0 ? mlMissionRegions[0] : null;
 
                         if (cFaction != null) {
-                            addText = addText.Replace ("%Faction", CLocalisationManager.GetText ("Faction_" + cFaction.meFaction.ToString (), CLocalisationManager.ETextType.EAllText));
+                            summaryText = summaryText.Replace ("%Faction", CLocalisationManager.GetText ("Faction_" + cFaction.meFaction.ToString (), CLocalisationManager.ETextType.EAllText));
                         }
                         if (cRegion != null) {
-                            addText = addText.Replace ("%Region", cRegion.name);
+                            summaryText = summaryText.Replace ("%Region", cRegion.name);
                         }
-                        addText = addText.Replace ("%Value", mpCurrentEvent.EventMission.Value.ToString ());
+                        summaryText = summaryText.Replace ("%Value", mpCurrentEvent.EventMission.Value.ToString ());
                     } else {
-                        addText = string.Empty;
+                        summaryText = string.Empty;
                     }
                     
                     string title = CLocalisationManager.GetText ("Operations_Report_Title", CLocalisationManager.ETextType.EAllText);
 
-                    cBudget.SetBudgetNoStreetPrice (mpCurrentEvent, regionsIncome, eventMoney, missionMoney, total, mbAdvisorDead, eventObjective, mnCorruption.ToString (), regionLossText, addText, title);
+                    cBudget.SetBudgetNoStreetPrice (mpCurrentEvent, regionsIncome, eventMoney, missionMoney, total, mbAdvisorDead, missionRewardText, mnCorruption.ToString (), regionLossText, summaryText, title);
                     mpCurrentMission = null;
                 }               
                 mbCorruptionAlter = false;
@@ -1056,28 +1055,28 @@ public class CGameSkirmish : CGameEvent
                         mbAdvisorDead = true;
                     } else if (NGUITools.RandomRange (0, 99) < CGame.mpStats.EventChance) {
                         
-                        List<GameEvent> mlChildList = new List<GameEvent> ();
+                        List<GameEvent> cEvents = new List<GameEvent> ();
                            
                         foreach (GameEvent evt in CStatsManager.Events) {
                             if (mnTurn >= evt.EventTurn && !evt.ElectionRelated) {
-                                mlChildList.Add (evt);
+                                cEvents.Add (evt);
                             }
                         }
                         foreach (GameEvent pEvt in CStatsManager.PreElectionEvents) {
                             if (mnTurn >= pEvt.EventTurn && !pEvt.ElectionRelated) {
-                                mlChildList.Add (pEvt);
+                                cEvents.Add (pEvt);
                             }
                         }
                         foreach (GameEvent pEvt in CStatsManager.PostElectionEvents) {
                             if (mnTurn >= pEvt.EventTurn && !pEvt.ElectionRelated) {
-                                mlChildList.Add (pEvt);
+                                cEvents.Add (pEvt);
                             }
                         }
                             
-                        if (mlChildList.Count > 0) {
-                            nRnd = NGUITools.RandomRange (0, mlChildList.Count - 1);
-                            Debug.Log (nRnd + "  " + mlChildList.Count);
-                            pEvent = mlChildList [nRnd];
+                        if (cEvents.Count > 0) {
+                            nRnd = NGUITools.RandomRange (0, cEvents.Count - 1);
+                            Debug.Log (nRnd + "  " + cEvents.Count);
+                            pEvent = cEvents [nRnd];
                         } else {
                             pEvent = null;
                         }
@@ -1135,47 +1134,47 @@ public class CGameSkirmish : CGameEvent
                     } else
                         SetActiveRegions (mpCurrentFaction.GetRegionWithEnemyConnections (1));
                 } else {
-                    float fRnd = 0.0f;
-                    bool bMobile = true;
-                    bool bFamous = true;
-                    bool bPoor = false;
+                    float fAttackChance = 0.0f;
+                    bool bCartelFight = true;
+                    bool bPlayerFight = true;
+                    bool bPlayerPriority = false;
                     if (mpCurrentFaction.meAggression == EAggression.A_Aggressive) {
-                        fRnd = CGame.mpStats.AggressiveAttackChance * 100;
+                        fAttackChance = CGame.mpStats.AggressiveAttackChance * 100;
                     } else if (mpCurrentFaction.meAggression == EAggression.A_Neutral) {
-                        // A neutral faction the player never attacked does not pick well-known
-                        // targets.
+                        // A neutral faction the player never attacked does not attack the
+                        // player.
                         if (mlMissionFactionsAttacked.Find(delegate (CFaction f) { return f == mpCurrentFaction; }) == null)
                         {
-                            bFamous = false;
+                            bPlayerFight = false;
                         }
 
-                        fRnd = CGame.mpStats.NeutralAttackChance * 100;
+                        fAttackChance = CGame.mpStats.NeutralAttackChance * 100;
                     } else {
                         // A passive faction only acts if the player has attacked it, and it then
-                        // does not use mobile targets.
+                        // does not attack other cartels.
                         if (mlMissionFactionsAttacked.Find (delegate(CFaction f) { return f == mpCurrentFaction; }) == null) {
                             NextFaction ();
                             break;
                         }
-                        bMobile = false;
+                        bCartelFight = false;
                     }
                     // The first attack each phase always happens. Each further attack happens with
-                    // a chance of fRnd percent. For example, an AggressiveAttackChance of 0.6
-                    // gives fRnd 60, so a roll of 1–100 goes on when it is 60 or less.
-                    if (mnAttacks > 0 && NGUITools.RandomRange (1, 100) > fRnd) {
+                    // a chance of fAttackChance percent. For example, an AggressiveAttackChance of 0.6
+                    // gives fAttackChance 60, so a roll of 1–100 goes on when it is 60 or less.
+                    if (mnAttacks > 0 && NGUITools.RandomRange (1, 100) > fAttackChance) {
                         NextFaction ();
                         break;
                     }
                     
-                    RegionPair cRP = mpCurrentFaction.GetRegionToAttack (bMobile, bFamous, bPoor);
+                    RegionPair cPair = mpCurrentFaction.GetRegionToAttack (bCartelFight, bPlayerFight, bPlayerPriority);
                     // Counted before the null check, so a failed search still uses up an attack.
                     mnAttacks++;
-                    if (cRP == null) {
+                    if (cPair == null) {
                         NextFaction ();
                         break;
                     }
-                    AttackRegion = cRP.mpAttack;
-                    DefendRegion = cRP.mpDefend;
+                    AttackRegion = cPair.mpAttack;
+                    DefendRegion = cPair.mpDefend;
                     
                     if (AttackRegion != null && DefendRegion != null) {
                         AttackRegion.RegionSelected = true;

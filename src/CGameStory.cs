@@ -315,15 +315,15 @@ public class CGameStory : CGameEvent {
                     CRegion defendRegion = null;
 
                     foreach(CRegion r in attackregions) {
-                        foreach(CRegion r2 in r.mpConnectedRegions) {
-                            if(r.mpFaction.meFaction != r2.mpFaction.meFaction) {
+                        foreach(CRegion neighbour in r.mpConnectedRegions) {
+                            if(r.mpFaction.meFaction != neighbour.mpFaction.meFaction) {
                                 // Float division, so a defender with 0 troops gives infinity and
                                 // is always chosen first.
-                                float n = (float)r.mnTroops / (float)r2.mnTroops;
-                                if(n > largest) {
-                                    largest = n;
+                                float ratio = (float)r.mnTroops / (float)neighbour.mnTroops;
+                                if(ratio > largest) {
+                                    largest = ratio;
                                     actionRegion = r;
-                                    defendRegion = r2;
+                                    defendRegion = neighbour;
                                 }
                             }
                         }
@@ -848,8 +848,8 @@ public class CGameStory : CGameEvent {
             case EGameState.GS_BudgetReport:
                 // Corruption rises by a random amount as the budget report closes, after that
                 // report has shown the old value.
-                int newCorrupt = NGUITools.RandomRange(mpDifficulty.CorruptionGainMin, mpDifficulty.CorruptionGainMax);
-                ChangeCorruption(newCorrupt);
+                int corruptionGain = NGUITools.RandomRange(mpDifficulty.CorruptionGainMin, mpDifficulty.CorruptionGainMax);
+                ChangeCorruption(corruptionGain);
                 pUIScreen.SetCorruption(mnCorruption, false);
                 CUIManager.HideOverlay("Budget", 0.0f);
                 break;
@@ -884,14 +884,14 @@ public class CGameStory : CGameEvent {
 
                     int numSacked = 0;
                     string nameLast = string.Empty;
-                    int numFactionsAffected = 0;
+                    int numRegionsLost = 0;
                     // Each troop in each region risks removal, with a chance of corruption percent
                     // times any corruption bonus. After a new president takes office, the last
                     // troop of a region is never removed.
                     for(int i = 0; i < mpCurrentFaction.mlFactionRegions.Count; i++) {
                         CRegion r = mpCurrentFaction.mlFactionRegions[i];
-                        int num = r.mnTroops;
-                        for(int j = 0; j < num; j++) {
+                        int numTroops = r.mnTroops;
+                        for(int j = 0; j < numTroops; j++) {
                             float mult = r.meBonusRegion == ERegionBonus.RB_Corruption ? r.mnBonusAmount : 1.0f;
                             if(NGUITools.RandomRange(0, 100) < mnCorruption*mult) {
                                 if(mnNewPresidentTurn == 0 || r.mnTroops > 1) {
@@ -902,7 +902,7 @@ public class CGameStory : CGameEvent {
                                     // the report is abandoned. Otherwise it has left the list, and
                                     // the index steps back to the region that took its place.
                                     if(r.mnTroops <= 0) {
-                                        numFactionsAffected++;
+                                        numRegionsLost++;
                                         nameLast = r.name;
                                         if(!RegionNewFaction(r)) {
                                             return;
@@ -917,14 +917,14 @@ public class CGameStory : CGameEvent {
                     CUIManager.ShowOverlay("Budget", 0.5f);
                     CBudgetPanel panel = CUIManager.GetOverlay("Budget").GetComponent<CBudgetPanel>();
                     int currentIncome = 0;
-                    int eventaddition = 0;
-                    int addition = 0;
+                    int eventBonus = 0;
+                    int missionBonus = 0;
                     int nNewTotal = 0;
-                    string additionTitle = string.Empty;
-                    string income = string.Empty;
+                    string missionRewardText = string.Empty;
+                    string streetPriceValue = string.Empty;
                     string streetPrice = string.Empty;
-                    string numRegionsLostTitle = string.Empty;
-                    string numRegionsLostText = string.Empty;
+                    string summaryText = string.Empty;
+                    string regionLossText = string.Empty;
 
                     foreach(CRegion r in mpCurrentFaction.mlFactionRegions) {
                         currentIncome += r.mnIncome;
@@ -934,14 +934,14 @@ public class CGameStory : CGameEvent {
                     }
 
                     if(mpCurrentEvent != null && mpCurrentEvent.Effects != null && mpCurrentEvent.Effects[0].Type.Equals("Money")) {
-                        eventaddition += mpCurrentEvent.Effects[0].Flux == "-" ? -mpCurrentEvent.Effects[0].Value : mpCurrentEvent.Effects[0].Value;
+                        eventBonus += mpCurrentEvent.Effects[0].Flux == "-" ? -mpCurrentEvent.Effects[0].Value : mpCurrentEvent.Effects[0].Value;
                     }
 
                     if(missionComplete && mpCurrentMission.Reward.RewardType.Equals("Money")) {
-                        addition += mpCurrentMission.Reward.RewardValue;
-                        additionTitle = mpCurrentMission.Reward.Text;
+                        missionBonus += mpCurrentMission.Reward.RewardValue;
+                        missionRewardText = mpCurrentMission.Reward.Text;
                     }
-                    nNewTotal += currentIncome + eventaddition + addition;
+                    nNewTotal += currentIncome + eventBonus + missionBonus;
 
                     if(mnAggressionFactor < mpDifficulty.PassiveRatio) {
                         int randIt = NGUITools.RandomRange(1, 4);
@@ -956,19 +956,19 @@ public class CGameStory : CGameEvent {
                     }
 
                     // The sell price is shown in thousands, rounded down: 12500 becomes "12K".
-                    income = Mathf.FloorToInt(mnSellPrice * 0.001f).ToString() + "K";
+                    streetPriceValue = Mathf.FloorToInt(mnSellPrice * 0.001f).ToString() + "K";
 
-                    if(numFactionsAffected > 1) {
-                        numRegionsLostText = CLocalisationManager.GetText("Operations_Report_RegionsLost_High", CLocalisationManager.ETextType.EAllText);
-                        numRegionsLostText = numRegionsLostText.Replace("%NumberOfRegions", numFactionsAffected.ToString());
-                    } else if(numFactionsAffected > 0) {
-                        numRegionsLostText = CLocalisationManager.GetText("Operations_Report_1RegionLost_Medium", CLocalisationManager.ETextType.EAllText);
-                        numRegionsLostText = numRegionsLostText.Replace("%Region", nameLast);
+                    if(numRegionsLost > 1) {
+                        regionLossText = CLocalisationManager.GetText("Operations_Report_RegionsLost_High", CLocalisationManager.ETextType.EAllText);
+                        regionLossText = regionLossText.Replace("%NumberOfRegions", numRegionsLost.ToString());
+                    } else if(numRegionsLost > 0) {
+                        regionLossText = CLocalisationManager.GetText("Operations_Report_1RegionLost_Medium", CLocalisationManager.ETextType.EAllText);
+                        regionLossText = regionLossText.Replace("%Region", nameLast);
                     } else if(numSacked > 0) {
-                        numRegionsLostText = CLocalisationManager.GetText("Operations_Report_OfficersFired_Low", CLocalisationManager.ETextType.EAllText);
-                        numRegionsLostText = numRegionsLostText.Replace("%UnitsSacked", numSacked.ToString());
+                        regionLossText = CLocalisationManager.GetText("Operations_Report_OfficersFired_Low", CLocalisationManager.ETextType.EAllText);
+                        regionLossText = regionLossText.Replace("%UnitsSacked", numSacked.ToString());
                     } else {
-                        numRegionsLostText = CLocalisationManager.GetText("Operations_Report_NoOfficers_Lowest", CLocalisationManager.ETextType.EAllText);
+                        regionLossText = CLocalisationManager.GetText("Operations_Report_NoOfficers_Lowest", CLocalisationManager.ETextType.EAllText);
                     }
 
                     // The election result line appears on the turn after the follow-up to an
@@ -978,36 +978,36 @@ public class CGameStory : CGameEvent {
                         if(mnNewPresidentTurn > 0) {
                             mbShowPresidentData = false;
                         }
-                        numRegionsLostTitle = CLocalisationManager.GetText("Operations_Report_Election_State_Text", CLocalisationManager.ETextType.EAllText);
-                        numRegionsLostTitle = numRegionsLostTitle.Replace("%Character", (mnNewPresidentTurn == 0 ? CStatsManager.Election.ElectionIncumbentName : CStatsManager.Election.ElectionChallangerName));    
+                        summaryText = CLocalisationManager.GetText("Operations_Report_Election_State_Text", CLocalisationManager.ETextType.EAllText);
+                        summaryText = summaryText.Replace("%Character", (mnNewPresidentTurn == 0 ? CStatsManager.Election.ElectionIncumbentName : CStatsManager.Election.ElectionChallangerName));    
                     } else if(mnTurn==2 || (mnTurn % CGame.mpStats.ElectionTurns) != 2) {
                         if(missionComplete) {
-                            numRegionsLostTitle = mpCurrentMission.Reward.Text;
+                            summaryText = mpCurrentMission.Reward.Text;
                             CFaction faction = mlMissionFactions.Count > 0 ? mlMissionFactions[0] : null;
                             CRegion region = mlMissionRegions.Count > 0 ? mlMissionRegions[0] : null;
                             if(faction != null) {
-                                numRegionsLostTitle = numRegionsLostTitle.Replace("%Faction", CLocalisationManager.GetText("Faction_" + faction.meFaction.ToString(), CLocalisationManager.ETextType.EAllText));
+                                summaryText = summaryText.Replace("%Faction", CLocalisationManager.GetText("Faction_" + faction.meFaction.ToString(), CLocalisationManager.ETextType.EAllText));
                             }
 
                             if(region != null) {
-                                numRegionsLostTitle = numRegionsLostTitle.Replace("%Region", region.name);
+                                summaryText = summaryText.Replace("%Region", region.name);
                             }
                             // This reads the value from the current event's mission, so
                             // mpCurrentEvent must be set whenever a mission is complete.
-                            numRegionsLostTitle = numRegionsLostTitle.Replace("%Value", mpCurrentEvent.EventMission.Value.ToString());
+                            summaryText = summaryText.Replace("%Value", mpCurrentEvent.EventMission.Value.ToString());
                         } else if(mpDestroyedFaction != null){
-                            numRegionsLostTitle = CLocalisationManager.GetText("Operations_Report_CartelDestroyed", CLocalisationManager.ETextType.EAllText);
-                            numRegionsLostTitle = numRegionsLostTitle.Replace("%Faction", CLocalisationManager.GetText("Faction_" + mpDestroyedFaction.meFaction.ToString(), CLocalisationManager.ETextType.EAllText));
+                            summaryText = CLocalisationManager.GetText("Operations_Report_CartelDestroyed", CLocalisationManager.ETextType.EAllText);
+                            summaryText = summaryText.Replace("%Faction", CLocalisationManager.GetText("Faction_" + mpDestroyedFaction.meFaction.ToString(), CLocalisationManager.ETextType.EAllText));
                         } else {
-                            numRegionsLostTitle = string.Empty;
+                            summaryText = string.Empty;
                         }
                     } else {
-                        numRegionsLostTitle = string.Empty;
+                        summaryText = string.Empty;
                     }
 
-                    string about = CLocalisationManager.GetText("Operations_Report_Title", CLocalisationManager.ETextType.EAllText);
+                    string reportTitle = CLocalisationManager.GetText("Operations_Report_Title", CLocalisationManager.ETextType.EAllText);
 
-                    panel.SetBudget(mpCurrentEvent, currentIncome, eventaddition, addition, nNewTotal, mbAdvisorDead, additionTitle, income, streetPrice, mnCorruption.ToString(), numRegionsLostText, numRegionsLostTitle, about);
+                    panel.SetBudget(mpCurrentEvent, currentIncome, eventBonus, missionBonus, nNewTotal, mbAdvisorDead, missionRewardText, streetPriceValue, streetPrice, mnCorruption.ToString(), regionLossText, summaryText, reportTitle);
                     mpCurrentMission = null;
                 }
 
@@ -1019,15 +1019,15 @@ public class CGameStory : CGameEvent {
                 SetActiveRegions(mlRegions);
 
                 int eventIndex = -1;
-                GameEvent eventNum = null;
+                GameEvent newEvent = null;
                 // The first three turns follow a script: turn 1 and turn 3 show fixed scripted
                 // events, and turn 2 shows none.
                 if(mnTurn == 1) {
-                    eventNum = CStatsManager.ScriptedEvents[3];
+                    newEvent = CStatsManager.ScriptedEvents[3];
                 } else if(mnTurn == 2) {
-                    eventNum = null;
+                    newEvent = null;
                 } else if(mnTurn == 3) {
-                    eventNum = CStatsManager.ScriptedEvents[4];
+                    newEvent = CStatsManager.ScriptedEvents[4];
                 } else {
                     // Elections take place every ElectionTurns turns until one is won. The
                     // election overlay takes over, and the event is set on a later turn.
@@ -1045,51 +1045,51 @@ public class CGameStory : CGameEvent {
                         // The vote is won with a chance equal to the percentage reached in the
                         // election panel.
                         if(NGUITools.RandomRange(1, 100) < (int)CUIManager.GetOverlay("Election").GetComponent<CElectionPanel>().CurrentPercentage) {
-                            eventNum = CStatsManager.ScriptedEvents[2];
+                            newEvent = CStatsManager.ScriptedEvents[2];
                             mnNewPresidentTurn = mnTurn;
                         } else {
-                            eventNum = CStatsManager.ScriptedEvents[1];
+                            newEvent = CStatsManager.ScriptedEvents[1];
                         }
                     } else if(!mbAdvisorDead && mnTurn >= CGame.mpStats.AdvisorDeadTurns) {
                         //Advisor dies
-                        eventNum = CStatsManager.ScriptedEvents[0];
+                        newEvent = CStatsManager.ScriptedEvents[0];
                         mbAdvisorDead = true;
                     } else if(NGUITools.RandomRange(0, 99) < CGame.mpStats.EventChance) {
-                        List<GameEvent> mlEvents = new List<GameEvent>();
+                        List<GameEvent> events = new List<GameEvent>();
                         foreach(GameEvent e in CStatsManager.Events) {
                             if(mnTurn >= e.EventTurn) {
-                                mlEvents.Add(e);
+                                events.Add(e);
                             }
                         }
                         if(mnNewPresidentTurn == 0) {
                             foreach(GameEvent e in CStatsManager.PreElectionEvents) {
                                 if(mnTurn >= e.EventTurn) {
-                                    mlEvents.Add(e);
+                                    events.Add(e);
                                 }
                             }
                         } else {
                             foreach(GameEvent e in CStatsManager.PostElectionEvents) {
                                 if(mnTurn >= e.EventTurn) {
-                                    mlEvents.Add(e);
+                                    events.Add(e);
                                 }
                             }
                         }
 
-                        if(mlEvents.Count > 0) {
+                        if(events.Count > 0) {
                             // The random pick is inclusive at both ends here, matching the other
                             // index picks that use Count - 1.
-                            eventIndex = NGUITools.RandomRange(0, mlEvents.Count - 1);
-                            Debug.Log(eventIndex+ "  "+mlEvents.Count);
-                            eventNum = mlEvents[eventIndex];
+                            eventIndex = NGUITools.RandomRange(0, events.Count - 1);
+                            Debug.Log(eventIndex+ "  "+events.Count);
+                            newEvent = events[eventIndex];
                         } else {
-                            eventNum = null;
+                            newEvent = null;
                         }
                     } else {
-                        eventNum = null;
+                        newEvent = null;
                     }
                 }
 
-                SetCurrentEvent(eventNum);
+                SetCurrentEvent(newEvent);
             }
             break;
         case EGameState.GS_Budget:
@@ -1100,9 +1100,9 @@ public class CGameStory : CGameEvent {
                 panel.HideCost();
                 if(mpCurrentEffect != null || mpCurrentMission != null) {
                     CUIManager.ShowOverlay("EventInfo", 0.2f);
-                    CEventInfo panel2 = CUIManager.GetOverlay("EventInfo").GetComponent<CEventInfo>();
-                    panel2.SetEventInfo(mpCurrentEvent, null, null);
-                    panel2.SetEventInfo(mpCurrentEvent, mlMissionFactions.Count>0?mlMissionFactions[0]:null, mlMissionRegions.Count>0?mlMissionRegions[0]:null);
+                    CEventInfo eventInfo = CUIManager.GetOverlay("EventInfo").GetComponent<CEventInfo>();
+                    eventInfo.SetEventInfo(mpCurrentEvent, null, null);
+                    eventInfo.SetEventInfo(mpCurrentEvent, mlMissionFactions.Count>0?mlMissionFactions[0]:null, mlMissionRegions.Count>0?mlMissionRegions[0]:null);
                 }
                 ClearSelection();
                 SetActiveRegions(mlRegions);
@@ -1146,21 +1146,21 @@ public class CGameStory : CGameEvent {
                         SetActiveRegions(mpCurrentFaction.GetRegionWithEnemyConnections(1));
                     }
                 } else {
-                    float aggresiveChance = 0.0f;
-                    bool passiveChance = true;
-                    bool agreesiveChance = true;
-                    bool allowSameRegion = false;
+                    float attackChance = 0.0f;
+                    bool cartelFight = true;
+                    bool playerFight = true;
+                    bool playerPriority = false;
                     if(mpCurrentFaction.meAggression == EAggression.A_Aggressive) {
-                        aggresiveChance = CGame.mpStats.AggressiveAttackChance * 100.0f;
+                        attackChance = CGame.mpStats.AggressiveAttackChance * 100.0f;
                     } else if(mpCurrentFaction.meAggression == EAggression.A_Neutral) {
-                        // A neutral rival only makes aggressive attack choices against factions
-                        // the player has already attacked this round.
+                        // A neutral rival only attacks the player when the player has already
+                        // attacked it this round.
                         if(mlMissionFactionsAttacked.Find(delegate(CFaction f) {
                             return f == mpCurrentFaction;
                         }) == null) {
-                            agreesiveChance = false;
+                            playerFight = false;
                         }
-                        aggresiveChance = CGame.mpStats.NeutralAttackChance * 100.0f;
+                        attackChance = CGame.mpStats.NeutralAttackChance * 100.0f;
                     } else {
                         // A passive rival does nothing unless the player has attacked it.
                         if(mlMissionFactionsAttacked.Find(delegate(CFaction f) {
@@ -1169,17 +1169,17 @@ public class CGameStory : CGameEvent {
                             NextFaction();
                             break;
                         }
-                        passiveChance = false;
+                        cartelFight = false;
                     }
 
                     // The first attack is always tried. Later ones only happen while the roll
                     // stays within the aggression chance, in percent.
-                    if(mnAttacks > 0 && NGUITools.RandomRange(1, 100) > aggresiveChance) {
+                    if(mnAttacks > 0 && NGUITools.RandomRange(1, 100) > attackChance) {
                         NextFaction();
                         break;
                     }
 
-                    RegionPair attackpair = mpCurrentFaction.GetRegionToAttack(passiveChance, agreesiveChance, allowSameRegion);
+                    RegionPair attackpair = mpCurrentFaction.GetRegionToAttack(cartelFight, playerFight, playerPriority);
                     // Counts the attempt even when no target is found, so the next roll is not
                     // free.
                     mnAttacks++;
@@ -1260,9 +1260,9 @@ public class CGameStory : CGameEvent {
             } else {
                 // A winning rival moves half of its remaining attackers into the captured region,
                 // rounded down: 5 troops moves 2.
-                int mov = (int)(AttackRegion.mnTroops * 0.5f);
-                DefendRegion.AddTroops(mov);
-                AttackRegion.RemoveTroops(mov);
+                int half = (int)(AttackRegion.mnTroops * 0.5f);
+                DefendRegion.AddTroops(half);
+                AttackRegion.RemoveTroops(half);
                 ChangeGameState(EGameState.GS_Target);
             }
             break;
