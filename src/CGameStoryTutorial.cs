@@ -169,11 +169,11 @@ public class CGameStoryTutorial : CGame
         }
 
         // Setup Troops
-        int minTotalTroops = NGUITools.RandomRange(gameStats.StartingTroopsMin, gameStats.StartingTroopsMax);
+        int totalTroops = NGUITools.RandomRange(gameStats.StartingTroopsMin, gameStats.StartingTroopsMax);
         // Troops are split evenly by integer division, for example 30 over 14 regions gives 2
         // each. The named regions below then override this with fixed tutorial counts.
-        int initialAveragetroops = minTotalTroops / mlRegions.Count;
-        int remainingTroops = minTotalTroops - mlRegions.Count * initialAveragetroops;
+        int initialAveragetroops = totalTroops / mlRegions.Count;
+        int remainingTroops = totalTroops - mlRegions.Count * initialAveragetroops;
 
         foreach (CRegion pr in mlRegions)
         {
@@ -612,8 +612,8 @@ public class CGameStoryTutorial : CGame
                             }
                         }
                     }
-                    AttackRegion = poBestRegion as CRegion;
-                    DefendRegion = poDefRegion as CRegion;
+                    AttackRegion = poBestRegion;
+                    DefendRegion = poDefRegion;
                     if (AttackRegion != null && DefendRegion != null)
                     {
                         AttackRegion.RegionSelected = true;
@@ -652,19 +652,19 @@ public class CGameStoryTutorial : CGame
                         DefendRegion.SetTroops(1);
                         AttackRegion.RemoveTroops(1);
 
-                        // loser and winner hold the attacker's and the defender's previous
-                        // faction, as assigned here. The checks below test whether the defending
-                        // faction has no regions left.
-                        CFaction loser = AttackRegion.mpFaction;
-                        CFaction winner = DefendRegion.mpFaction;
+                        // attackingFaction and defendingFaction hold the attacker's and the
+                        // defender's previous faction, as assigned here. The checks below test
+                        // whether the defending faction has no regions left.
+                        CFaction attackingFaction = AttackRegion.mpFaction;
+                        CFaction defendingFaction = DefendRegion.mpFaction;
                         DefendRegion.SetNewFaction(AttackRegion.mpFaction);
 
                         // Whether a faction is eliminated must be checked after SetNewFaction
                         // moves the region. Otherwise the captured region would still be counted.
-                        if (winner.mlFactionRegions.Count == 0)
+                        if (defendingFaction.mlFactionRegions.Count == 0)
                         {
                             // Police Lose
-                            if (winner.IsPlayer)
+                            if (defendingFaction.IsPlayer)
                             {
                                 CGameManager.ExitGame();
                                 CUIManager.SetActiveScreen("GameOver", 0f, 0f, false, true);
@@ -672,7 +672,7 @@ public class CGameStoryTutorial : CGame
                                 return;
                             }
                             // Police Win
-                            if (loser.mlFactionRegions.Count == mlRegions.Count)
+                            if (attackingFaction.mlFactionRegions.Count == mlRegions.Count)
                             {
                                 CGameManager.ExitGame();
                                 CUIManager.SetActiveScreen("GameOver", 0f, 0f, false, false);
@@ -682,7 +682,7 @@ public class CGameStoryTutorial : CGame
                                 return;
                             }
                             // Cartel Wins
-                            mlActiveFactions.Remove(winner);
+                            mlActiveFactions.Remove(defendingFaction);
                         }
                         ChangeGameState(EGameState.GS_Deploy);
                     }
@@ -748,9 +748,9 @@ public class CGameStoryTutorial : CGame
 					(!isFriendly && poRegion.mpFaction != pRegion.mpFaction))
 			{
 				
-				GameObject goTest = new GameObject();
-	            LineRenderer lRender = goTest.AddComponent<LineRenderer>();
-				mlLineRenderers.Add(goTest);
+				GameObject goLine = new GameObject();
+	            LineRenderer lRender = goLine.AddComponent<LineRenderer>();
+				mlLineRenderers.Add(goLine);
 				Material lineMat = new Material(mpLineMaterial);
 				
 				float distance = Vector3.Distance(pRegion.GetCentre(),poRegion.GetCentre());
@@ -761,9 +761,9 @@ public class CGameStoryTutorial : CGame
 				lineMat.mainTextureScale = textureScale;
 				
 				// Layer 15 is the same layer the target-phase raycast uses as its mask.
-				goTest.layer = 15;
-	            goTest.transform.parent = mpMap.transform;
-				goTest.transform.localPosition = new Vector3(goTest.transform.position.x, goTest.transform.position.y, 790f);
+				goLine.layer = 15;
+	            goLine.transform.parent = mpMap.transform;
+				goLine.transform.localPosition = new Vector3(goLine.transform.position.x, goLine.transform.position.y, 790f);
 	            lRender.useWorldSpace = false;
 	            lRender.SetVertexCount(2);
 	            lRender.SetPosition(0,  pRegion.GetCentre() );
@@ -1337,15 +1337,15 @@ public class CGameStoryTutorial : CGame
                         // The bound is read once before the loop, so troops removed during the
                         // loop still consume rolls. The inner check on mnTroops stops the
                         // removals.
-                        for (int poTroop = 0; poTroop < troops; poTroop++)
+                        for (int troop = 0; troop < troops; troop++)
                         {
-                            float corruption = poRegion.meBonusRegion == ERegionBonus.RB_Corruption ? poRegion.mnBonusAmount : 1f;
+                            float corruptionMultiplier = poRegion.meBonusRegion == ERegionBonus.RB_Corruption ? poRegion.mnBonusAmount : 1f;
                             // Each officer is fired independently with roughly an mnCorruption
                             // percent chance. RandomRange(0, 100) includes both ends, giving 101
                             // outcomes. With corruption 5 and 4 troops in a region, each of the 4
                             // rolls fails at values 0..4. An RB_Corruption region multiplies the
                             // chance by its bonus amount.
-                            if (NGUITools.RandomRange(0, 100) < (mnCorruption * corruption))
+                            if (NGUITools.RandomRange(0, 100) < (mnCorruption * corruptionMultiplier))
                             {
                                 // After a new president has taken office, the last troop in a
                                 // region is never fired, so corruption can no longer lose regions.
@@ -1370,33 +1370,33 @@ public class CGameStoryTutorial : CGame
                     CUIManager.ShowOverlay("Budget", 0.5f);
                     CBudgetPanel script = CUIManager.GetOverlay("Budget").GetComponent<CBudgetPanel>();
 
-                    int baseRegions = 0, mission = 0, march = 0, budget = 0;
-                    string march_text = string.Empty, sell_text = string.Empty, loss_text = string.Empty,
-                        corruption_text = "",
+                    int regionIncome = 0, eventBonus = 0, missionBonus = 0, budget = 0;
+                    string reward_text = string.Empty, sell_text = string.Empty, loss_text = string.Empty,
+                        price_text = "",
                         news_text = string.Empty,
                         mission_text = string.Empty;
 
                     foreach (CRegion poRegion in mpCurrentFaction.mlFactionRegions)
                     {
-                        baseRegions += poRegion.mnIncome;
+                        regionIncome += poRegion.mnIncome;
                         if (poRegion.meBonusRegion == ERegionBonus.RB_Cash)
                         {
-                            baseRegions += (int)poRegion.mnBonusAmount;
+                            regionIncome += (int)poRegion.mnBonusAmount;
                         }
                     }
 
                     // Only the first effect of a money event is counted in this report's figures.
                     if (mpCurrentEvent != null && mpCurrentEvent.Effects != null && mpCurrentEvent.Effects[0].Type.Equals("Money"))
                     {
-                        mission += mpCurrentEvent.Effects[0].Flux == "-" ? -mpCurrentEvent.Effects[0].Value : mpCurrentEvent.Effects[0].Value;
+                        eventBonus += mpCurrentEvent.Effects[0].Flux == "-" ? -mpCurrentEvent.Effects[0].Value : mpCurrentEvent.Effects[0].Value;
                     }
                     if (mpCurrentMission != null && mpCurrentMission.Reward.RewardType.Equals("Money"))
                     {
-                        march += mpCurrentMission.Reward.RewardValue;
-                        march_text = mpCurrentMission.Reward.Text;
+                        missionBonus += mpCurrentMission.Reward.RewardValue;
+                        reward_text = mpCurrentMission.Reward.Text;
                     }
 
-                    budget += baseRegions + mission + march;
+                    budget += regionIncome + eventBonus + missionBonus;
 
                     if (mnAggressionFactor < mpDifficulty.PassiveRatio)
                     {
@@ -1414,7 +1414,7 @@ public class CGameStoryTutorial : CGame
                     // Shown in thousands, floored. A price of 5600 reads "5K".
                     int thousands = Mathf.FloorToInt(mnSellPrice * 0.001f);
 
-                    corruption_text = thousands.ToString() + "K";
+                    price_text = thousands.ToString() + "K";
 
                     // The message reflects the worst outcome. Several regions lost outranks one
                     // region, which outranks officers fired.
@@ -1464,8 +1464,8 @@ public class CGameStoryTutorial : CGame
                     else news_text = string.Empty;
 
                     string title = CLocalisationManager.GetText("Operations_Report_Title", CLocalisationManager.ETextType.EAllText);
-                    script.SetBudget(mpCurrentEvent, baseRegions, mission, march, budget, 
-                                    mbAdvisorDead, march_text, corruption_text, sell_text, 
+                    script.SetBudget(mpCurrentEvent, regionIncome, eventBonus, missionBonus, budget, 
+                                    mbAdvisorDead, reward_text, price_text, sell_text, 
                                     mnCorruption.ToString(), loss_text, news_text, title);
                     // The mission is cleared once reported, so its reward cannot be granted again.
                     mpCurrentMission = null;
@@ -1635,9 +1635,9 @@ public class CGameStoryTutorial : CGame
                     // Cartel targeting is decided here on entry, so Update goes straight to
                     // GS_Attack.
                     float fAttackChance = 0f;
-                    bool hasTroops = true;
-                    bool mustNotBeAttacked = true;
-                    bool mustBeAttacked = false;
+                    bool cartelFight = true;
+                    bool playerFight = true;
+                    bool playerPriority = false;
 
                     if (mpCurrentFaction.meAggression == EAggression.A_Aggressive)
                     {
@@ -1647,10 +1647,10 @@ public class CGameStoryTutorial : CGame
                     {
                         // A neutral cartel may pick targets in regions that have already been
                         // attacked only if the player has not attacked it this event. Once
-                        // attacked, mustNotBeAttacked stays true.
+                        // attacked, playerFight stays true.
                         if (mlMissionFactionsAttacked.Find(f => f == mpCurrentFaction) == null)
                         {
-                            mustNotBeAttacked = false;
+                            playerFight = false;
                         }
                         fAttackChance = CStatsManager.Stats.NeutralAttackChance*100;
                     }
@@ -1663,7 +1663,7 @@ public class CGameStoryTutorial : CGame
                             NextFaction();
                             break;
                         }
-                        hasTroops = false;
+                        cartelFight = false;
                     }
                     // The first attempt of a cartel turn always goes ahead. Only later attempts
                     // roll against fAttackChance, which is a percentage (AttackChance * 100). A
@@ -1675,7 +1675,7 @@ public class CGameStoryTutorial : CGame
                     }
 
 
-                    RegionPair regionsToAttack = mpCurrentFaction.GetRegionToAttack(hasTroops, mustNotBeAttacked, mustBeAttacked);
+                    RegionPair regionsToAttack = mpCurrentFaction.GetRegionToAttack(cartelFight, playerFight, playerPriority);
                     // Counted even when no pair is found. Once one attempt has been made, the
                     // random attack-chance gate above applies to every later attempt this turn.
                     mnAttacks++;

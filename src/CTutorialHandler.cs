@@ -247,10 +247,9 @@ public class CTutorialHandler
                 // hiring is possible in that phase.
                 mpGame.NextPhase();
 
-                CActionPanel actionPanel = (CActionPanel)CUIManager.GetOverlayScript("Action");
                 // Only the first action button is enabled here; steps 7 to 9 each enable the next
                 // one, and step 10 disables all four.
-                actionPanel.SetActionPanelButtonStates(true, false, false, false);
+                ((CActionPanel)CUIManager.GetOverlayScript("Action")).SetActionPanelButtonStates(true, false, false, false);
                 mpGame.SetActiveRegionWithName("Sinaloa");
                 // The collision mask is turned off here so the player can reach the map and the
                 // action panel.
@@ -259,8 +258,7 @@ public class CTutorialHandler
             case ETutorialID.ETutorial7:
                 mpTutorialPanel.mpInfoText.text = CLocalisationManager.GetText("Tutorial7", CLocalisationManager.ETextType.ETutorialText);
                 mpTutorialPanel.mpRedeployHighlight.SetActiveRecursively(true);
-                CActionPanel actionPanel1 = (CActionPanel)CUIManager.GetOverlayScript("Action");
-                actionPanel1.SetActionPanelButtonStates(false, true, false, false);
+                ((CActionPanel)CUIManager.GetOverlayScript("Action")).SetActionPanelButtonStates(false, true, false, false);
                 // The budget state is reset and the active regions are cleared so earlier hire
                 // selections do not carry into the redeploy step.
                 mpGame.ChangeBudgetState(EBudgetState.BS_None);
@@ -269,24 +267,21 @@ public class CTutorialHandler
             case ETutorialID.ETutorial8:
                 mpTutorialPanel.mpInfoText.text = CLocalisationManager.GetText("Tutorial8", CLocalisationManager.ETextType.ETutorialText);
                 mpTutorialPanel.mpInternalAffairsHighlight.SetActiveRecursively(true);
-                CActionPanel actionPanel2 = (CActionPanel)CUIManager.GetOverlayScript("Action");
-                actionPanel2.SetActionPanelButtonStates(false, false, true, false);
+                ((CActionPanel)CUIManager.GetOverlayScript("Action")).SetActionPanelButtonStates(false, false, true, false);
                 break;
             case ETutorialID.ETutorial9:
                 mpTutorialPanel.mpInfoText.text = CLocalisationManager.GetText("Tutorial9", CLocalisationManager.ETextType.ETutorialText);
                 mpTutorialPanel.mpIntelHighlight.SetActiveRecursively(true);
-                CActionPanel actionPanel3 = (CActionPanel)CUIManager.GetOverlayScript("Action");
-                actionPanel3.SetActionPanelButtonStates(false, false, false, true);
+                ((CActionPanel)CUIManager.GetOverlayScript("Action")).SetActionPanelButtonStates(false, false, false, true);
                 break;
             case ETutorialID.ETutorial10:
                 mpTutorialPanel.mpInfoText.text = CLocalisationManager.GetText("Tutorial10", CLocalisationManager.ETextType.ETutorialText);
                 mpTutorialPanel.mpEndPhaseButton.SetActiveRecursively(true);
                 mpTutorialPanel.mpEndPhaseHighlight.SetActiveRecursively(true);
                 mpTutorialPanel.onEndButtonPress = new CTutorialPanel.OnEndButtonPress(OnEndPhaseButtonPress);
-                CActionPanel actionPanel4 = (CActionPanel)CUIManager.GetOverlayScript("Action");
                 // With all action buttons off, the end-phase button is the only way forward from
                 // step 10.
-                actionPanel4.SetActionPanelButtonStates(false, false, false, false);
+                ((CActionPanel)CUIManager.GetOverlayScript("Action")).SetActionPanelButtonStates(false, false, false, false);
                 break;
             case ETutorialID.ETutorial11:
                 mpTutorialPanel.mpEndPhaseButton.SetActiveRecursively(true);
