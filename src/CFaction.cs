@@ -373,12 +373,12 @@ public class CFaction
 			foreach (CRegion pTheirRegion in pMyRegion.mpConnectedRegions)
 			{
 				// Get faction of neighbouring region
-				CFaction eNeighbourFaction = pTheirRegion.mpFaction;
+				CFaction pNeighbourFaction = pTheirRegion.mpFaction;
 
 				// Skip this region if it is one of my regions OR
 				// Skip if not enough troops to attack this region
 				if (pMyRegion.mnTroops <= 1 ||
-				    eNeighbourFaction == this)
+				    pNeighbourFaction == this)
 				{
 					continue;
 				}
@@ -390,7 +390,7 @@ public class CFaction
 							   + (pMyRegion.meBonusRegion == ERegionBonus.RB_Attack ? 1 : 0);
 
 				// Calculte their factor
-				float theirFactor = pTheirRegion.mnTroops + eNeighbourFaction.mnTempDefence
+				float theirFactor = pTheirRegion.mnTroops + pNeighbourFaction.mnTempDefence
 								  + (pTheirRegion.meBonusRegion == ERegionBonus.RB_Defence ? 1 : 0);
 
 				// Calculate fear ratio
@@ -453,12 +453,12 @@ public class CFaction
 				}
 
 				// Get faction of neighbouring region
-				CFaction eNeighbourFaction = pTheirRegion.mpFaction;
+				CFaction pNeighbourFaction = pTheirRegion.mpFaction;
 				
 				// Skip this region if it is one of my regions OR
 				// Skip if not enough troops to attack this region
 				if (pMyRegion.mnTroops <= 1 ||
-				    eNeighbourFaction == this)
+				    pNeighbourFaction == this)
 				{
 					continue;
 				}
@@ -470,7 +470,7 @@ public class CFaction
 							   + (pMyRegion.meBonusRegion == ERegionBonus.RB_Attack ? 1 : 0);
 				
 				// Calculte their factor
-				float theirFactor = pTheirRegion.mnTroops + eNeighbourFaction.mnTempDefence
+				float theirFactor = pTheirRegion.mnTroops + pNeighbourFaction.mnTempDefence
 								  + (pTheirRegion.meBonusRegion == ERegionBonus.RB_Defence ? 1 : 0);
 				
 				// Calculate fear ratio

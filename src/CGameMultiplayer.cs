@@ -214,10 +214,10 @@ public class CGameMultiplayer : CGame
 		}			
 		
 		// Detect any FOW regions
-		foreach (CRegion mlRegion  in mlRegions)
+		foreach (CRegion region  in mlRegions)
 		{
 			// Fog of war is first worked out for the faction that is current at this point.
-			mlRegion.DetectFOW(mpCurrentFaction);
+			region.DetectFOW(mpCurrentFaction);
 		}		
 		
 		// Setup initial faction money
@@ -291,13 +291,13 @@ public class CGameMultiplayer : CGame
 	public override void Update ()
 	{
 		// Line render material animation
-		foreach (GameObject lr in mlLineRenderers)
+		foreach (GameObject lineObj in mlLineRenderers)
 		{
-			LineRenderer l = lr.GetComponent<LineRenderer>();
+			LineRenderer line = lineObj.GetComponent<LineRenderer>();
 
-			Vector2 offset = l.material.mainTextureOffset;
+			Vector2 offset = line.material.mainTextureOffset;
 			offset.x -= Time.deltaTime * 1.0f;
-			l.material.mainTextureOffset = offset;
+			line.material.mainTextureOffset = offset;
 		}	
 		
 		// Move selection panel
@@ -1798,12 +1798,12 @@ public class CGameMultiplayer : CGame
 		// Detect FOW
 		if (mpCurrentFaction.IsPlayer)
 		{
-			foreach (CRegion mlRegion  in mlRegions)
+			foreach (CRegion region  in mlRegions)
 			{
 				// For a human turn, fog-of-war overrides such as bought intel are cleared and fog
 				// is worked out again for the new faction.
-				mlRegion.SetFOWOverride(false);
-				mlRegion.DetectFOW(mpCurrentFaction);
+				region.SetFOWOverride(false);
+				region.DetectFOW(mpCurrentFaction);
 			}		
 		}
 		
@@ -1822,15 +1822,15 @@ public class CGameMultiplayer : CGame
 		
 	}
     // Take over a region
-    private bool FactionTakeRegion(CRegion pFrom, CFaction pTo)
+    private bool FactionTakeRegion(CRegion pRegion, CFaction pTo)
     {				
     	Debug.Log("Take Region");
 				
-		CFaction	pPreviousFaction = pFrom.mpFaction;
+		CFaction	pPreviousFaction = pRegion.mpFaction;
 		CFaction	pNextFaction = pTo;
 
 		// Take over region
-		pFrom.SetNewFaction(pNextFaction);
+		pRegion.SetNewFaction(pNextFaction);
 	
 		// The loser is eliminated only when its last region falls. A human faction that then owns
 		// every region wins.

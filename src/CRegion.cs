@@ -515,15 +515,15 @@ public class CRegion : CNode
 	
 	public List<CRegion> GetOwnRegionConnections()
 	{
-		List<CRegion> mpOwnRegions;
-		mpOwnRegions = mpConnectedRegions.FindAll( delegate(CRegion r) { return r.mpFaction == mpFaction; } );		
-		return mpOwnRegions;
+		List<CRegion> lOwnRegions;
+		lOwnRegions = mpConnectedRegions.FindAll( delegate(CRegion r) { return r.mpFaction == mpFaction; } );		
+		return lOwnRegions;
 	}
 	public List<CRegion> GetEnemyRegionConnections()
 	{
-		List<CRegion> mpEnemyRegions;
-		mpEnemyRegions = mpConnectedRegions.FindAll(delegate(CRegion r) { return r.mpFaction != mpFaction; });		
-		return mpEnemyRegions;	
+		List<CRegion> lEnemyRegions;
+		lEnemyRegions = mpConnectedRegions.FindAll(delegate(CRegion r) { return r.mpFaction != mpFaction; });		
+		return lEnemyRegions;	
 	}
 	
 	

@@ -67,7 +67,7 @@ public static class CSoundManager
     //Create a new game object and add an Audio source to it
     private static void AddSFX(ESFX eSound, string path)
     {
-        int maSoundID = (int)eSound;
+        int soundID = (int)eSound;
         GameObject SFXObj = new GameObject("SFX: " + path);
         SFXObj.transform.position = Vector2.zero;
 
@@ -88,7 +88,7 @@ public static class CSoundManager
 
         //Disable the object until it is activated
         SFXObj.active = false;
-        pAudioSourcesSFX[maSoundID] = SFXObj;
+        pAudioSourcesSFX[soundID] = SFXObj;
     }
 
     public static bool PlaySFX(ESFX eSound, bool loop = false)
@@ -244,7 +244,7 @@ public static class CSoundManager
     
     private static void AddMusic(EMusic eSound, string path)
     {
-        int maSoundID = (int)eSound;
+        int soundID = (int)eSound;
         GameObject MusicObj = new GameObject("Music: " + path);
         MusicObj.transform.position = Vector2.zero;
 
@@ -263,7 +263,7 @@ public static class CSoundManager
 
         //Disable the object until it is activated
         MusicObj.active = false;
-        pAudioSourcesMusic[maSoundID] = MusicObj;
+        pAudioSourcesMusic[soundID] = MusicObj;
     }
 
     public static bool PlayMusic(EMusic eSound,bool loop)
