@@ -66,9 +66,7 @@ public class CActionPanel : CGameScreen
 		if (Physics.Raycast(lRay, out lHit, Mathf.Infinity))
 		{
 			CGame lGame = CGameManager.mpGame;
-			string lName = lHit.collider.gameObject.name; 
-			
-			switch (lName)
+			switch (lHit.collider.gameObject.name)
 			{
 			case  "Hire_Officer_Button":
 

@@ -40,9 +40,7 @@ public class CActionPanelMultiplayer : CGameScreen
 		if (Physics.Raycast(lRay, out lHit, Mathf.Infinity))
 		{
 			CGame lGame = CGameManager.mpGame;
-			string lName = lHit.collider.gameObject.name;
-
-			switch (lName)
+			switch (lHit.collider.gameObject.name)
 			{
 			case "Hire_Officer_Button":
 				// Every press changes budget state directly, with no disabled check or tutorial

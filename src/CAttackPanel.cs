@@ -37,9 +37,7 @@ public class CAttackPanel : CGameScreen
 		if (Physics.Raycast(lRay, out lHit, Mathf.Infinity)==true)
 		{
 			CGame lGame = CGameManager.mpGame;
-			string lName = lHit.collider.gameObject.name; 
-			
-			switch (lName)
+			switch (lHit.collider.gameObject.name)
 			{
 			case "Attack_Button":
 				
@@ -79,14 +77,14 @@ public class CAttackPanel : CGameScreen
 		}
 	}
 	
-	public void SetConfirmVisable(bool isVisible)
+	public void SetConfirmVisable(bool isEnabled)
 	{
-		mpConfirm.disabled = !isVisible;
+		mpConfirm.disabled = !isEnabled;
 	}
 
-	public void SetCancelButtonState(bool isVisible)
+	public void SetCancelButtonState(bool isEnabled)
 	{
-		mpCancel.disabled = !isVisible;
+		mpCancel.disabled = !isEnabled;
 	}
 	/// <summary>
 	/// A cost of 12 shows as "$12K".

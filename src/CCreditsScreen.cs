@@ -24,21 +24,21 @@ public class CCreditsScreen : CGameScreen
     {
         // Every label lives under this single TextGroup node; the key passed to GetText matches
         // each child's name.
-        Transform ctex = transform.FindChild("GUILayer").FindChild("Anchor - Center").FindChild("CreditsPanel").FindChild("TextGroup");
-        mpArtCreditsText = ctex.FindChild("ArtCredits_Text").gameObject.GetComponent<UILabel>();
-        mpArtTitleText = ctex.FindChild("ArtTitle_Text").gameObject.GetComponent<UILabel>();
-        mpCodeCreditsText = ctex.FindChild("CodeCredits_Text").gameObject.GetComponent<UILabel>();
-        mpCodeTitleText = ctex.FindChild("CodeTitle_Text").gameObject.GetComponent<UILabel>();
-        mpDesignCreditsText = ctex.FindChild("DesignCredits_Text").gameObject.GetComponent<UILabel>();
-        mpDesignTitleText = ctex.FindChild("DesignTitle_Text").gameObject.GetComponent<UILabel>();
-        mpGameTheNewsTitleText = ctex.FindChild("GameTheNewsTitle_Text").gameObject.GetComponent<UILabel>();
-        mpMusicDescriptionText = ctex.FindChild("MusicDescription_Text").gameObject.GetComponent<UILabel>();
-        mpMusicWebsiteText = ctex.FindChild("MusicWebsite_Text").gameObject.GetComponent<UILabel>();
-        mpPhotosDescriptionText = ctex.FindChild("PhotosDescription_Text").gameObject.GetComponent<UILabel>();
-        mpProductionCreditsText = ctex.FindChild("ProductionCredits_Text").gameObject.GetComponent<UILabel>();
-        mpProductionTitleText = ctex.FindChild("ProductionTitle_Text").gameObject.GetComponent<UILabel>();
-        mpThanksDescriptionText = ctex.FindChild("ThanksDescription_Text").gameObject.GetComponent<UILabel>();
-        mpThanksTitleText = ctex.FindChild("ThanksTitle_Text").gameObject.GetComponent<UILabel>();
+        Transform pTextGroup = transform.FindChild("GUILayer").FindChild("Anchor - Center").FindChild("CreditsPanel").FindChild("TextGroup");
+        mpArtCreditsText = pTextGroup.FindChild("ArtCredits_Text").gameObject.GetComponent<UILabel>();
+        mpArtTitleText = pTextGroup.FindChild("ArtTitle_Text").gameObject.GetComponent<UILabel>();
+        mpCodeCreditsText = pTextGroup.FindChild("CodeCredits_Text").gameObject.GetComponent<UILabel>();
+        mpCodeTitleText = pTextGroup.FindChild("CodeTitle_Text").gameObject.GetComponent<UILabel>();
+        mpDesignCreditsText = pTextGroup.FindChild("DesignCredits_Text").gameObject.GetComponent<UILabel>();
+        mpDesignTitleText = pTextGroup.FindChild("DesignTitle_Text").gameObject.GetComponent<UILabel>();
+        mpGameTheNewsTitleText = pTextGroup.FindChild("GameTheNewsTitle_Text").gameObject.GetComponent<UILabel>();
+        mpMusicDescriptionText = pTextGroup.FindChild("MusicDescription_Text").gameObject.GetComponent<UILabel>();
+        mpMusicWebsiteText = pTextGroup.FindChild("MusicWebsite_Text").gameObject.GetComponent<UILabel>();
+        mpPhotosDescriptionText = pTextGroup.FindChild("PhotosDescription_Text").gameObject.GetComponent<UILabel>();
+        mpProductionCreditsText = pTextGroup.FindChild("ProductionCredits_Text").gameObject.GetComponent<UILabel>();
+        mpProductionTitleText = pTextGroup.FindChild("ProductionTitle_Text").gameObject.GetComponent<UILabel>();
+        mpThanksDescriptionText = pTextGroup.FindChild("ThanksDescription_Text").gameObject.GetComponent<UILabel>();
+        mpThanksTitleText = pTextGroup.FindChild("ThanksTitle_Text").gameObject.GetComponent<UILabel>();
 
         mpArtCreditsText.text        = CLocalisationManager.GetText("ArtCredits_Text",        CLocalisationManager.ETextType.EAllText);
         mpArtTitleText.text          = CLocalisationManager.GetText("ArtTitle_Text",          CLocalisationManager.ETextType.EAllText);

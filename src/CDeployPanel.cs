@@ -184,9 +184,9 @@ public class CDeployPanel : CGameScreen
                                 // Works out corruption after one more troop change, e.g.
                                 // corruption 10, mnTroopChange 1 and AffairsCorruption 10 give (10
                                 // - 20) + 10 = 0, which completes the step.
-                                int mnNewCorruption = (pGameStory.mnCorruption - ((pGameStory.mnTroopChange + 1) * CStatsManager.Stats.AffairsCorruption)) + pGameStory.mnCorruption;
+                                int nNewCorruption = (pGameStory.mnCorruption - ((pGameStory.mnTroopChange + 1) * CStatsManager.Stats.AffairsCorruption)) + pGameStory.mnCorruption;
                                 
-                                if (mnNewCorruption == 0)
+                                if (nNewCorruption == 0)
                                 {
                                     if (pGameStory.onCorruptionReduce != null)
                                     {

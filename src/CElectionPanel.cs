@@ -61,28 +61,28 @@ public class CElectionPanel : CGameScreen
 
         lpTransform = transform.FindChild("Anchor - Center").FindChild("FlavourText");
         UILabel lpTitle = lpTransform.FindChild("ElectionsTitle_Text").gameObject.GetComponent<UILabel>();
-        UILabel lpCandidate = lpTransform.FindChild("ElectionsDescription_Text").gameObject.GetComponent<UILabel>();
+        UILabel lpDescription = lpTransform.FindChild("ElectionsDescription_Text").gameObject.GetComponent<UILabel>();
 
         //Anchor left is the Challanger
         lpTransform = transform.FindChild("Anchor - Left").FindChild("ChallengerCandidate");
         UILabel lpChallanger = lpTransform.FindChild("ChallengerName_Text").gameObject.GetComponent<UILabel>();
-        UILabel lpChallanger2 = lpTransform.FindChild("ChallengerManifestoText").gameObject.GetComponent<UILabel>();
+        UILabel lpChallangerManifesto = lpTransform.FindChild("ChallengerManifestoText").gameObject.GetComponent<UILabel>();
 
         //And right is the Incumbent
         lpTransform = transform.FindChild("Anchor - Right").FindChild("IncumbentCandidate");
         UILabel lpIncumbent = lpTransform.FindChild("IncumbentName_Text").gameObject.GetComponent<UILabel>();
-        UILabel lpIncumbent2 = lpTransform.FindChild("IncumbentManifestoText").gameObject.GetComponent<UILabel>();
+        UILabel lpIncumbentManifesto = lpTransform.FindChild("IncumbentManifestoText").gameObject.GetComponent<UILabel>();
 
         // The election data is read once here, so the name and manifesto labels keep whatever
         // election was current when the panel woke.
         mpEvent = CStatsManager.Election;
 
         lpTitle.text = mpEvent.ElectionName;
-        lpCandidate.text = mpEvent.ElectionText;
+        lpDescription.text = mpEvent.ElectionText;
         lpChallanger.text = mpEvent.ElectionChallangerName;
-        lpChallanger2.text = mpEvent.ElectionChallanger;
+        lpChallangerManifesto.text = mpEvent.ElectionChallanger;
         lpIncumbent.text = mpEvent.ElectionIncumbentName;
-        lpIncumbent2.text = mpEvent.ElectionIncumbent;
+        lpIncumbentManifesto.text = mpEvent.ElectionIncumbent;
 
         mpPhaseButton = transform.FindChild("Anchor - Bottom Right").FindChild("EndPhaseButton").gameObject.GetComponent<UIImageButton>();
 	}

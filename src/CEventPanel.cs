@@ -131,8 +131,7 @@ public class CEventPanel : CGameScreen
             mpBonusIcon.alpha = 1;
             mpEffectIcon.alpha = 1;
 
-            string lsIcon = mpEvent.Effects[0].Type;
-            switch (lsIcon)
+            switch (mpEvent.Effects[0].Type)
             {
                 case "Money":
                     mpBonusIcon.spriteName = "MoneyBonusLarge";

@@ -20,13 +20,13 @@ public class CGameOverScreen : CGameScreen
     {
         Transform lcTransform = transform.FindChild("Background").FindChild("Anchor - Right").FindChild("GameOver");
         {
-            mpPoliceWin = lcTransform.FindChild("Police_Victory_Sprite").gameObject as GameObject;
-            mpPoliceLose = lcTransform.FindChild("Police_Lose_Sprite").gameObject as GameObject;
-            mpCartelWin = lcTransform.FindChild("Cartel_Victory_Sprite").gameObject as GameObject;
-            mpCartelLose = lcTransform.FindChild("Cartel_Lose_Sprite").gameObject as GameObject;
-            mpTitle = lcTransform.FindChild("Game_Over_Title_Text").gameObject.GetComponent<UILabel>() as UILabel;
-            mpWinText = lcTransform.FindChild("Game_Over_Text").gameObject.GetComponent<UILabel>() as UILabel;
-            mpBackground = RemoveBackgrounds(transform.FindChild("Background").FindChild("Anchor - Center")).GetComponent<UISprite>() as UISprite;
+            mpPoliceWin = lcTransform.FindChild("Police_Victory_Sprite").gameObject;
+            mpPoliceLose = lcTransform.FindChild("Police_Lose_Sprite").gameObject;
+            mpCartelWin = lcTransform.FindChild("Cartel_Victory_Sprite").gameObject;
+            mpCartelLose = lcTransform.FindChild("Cartel_Lose_Sprite").gameObject;
+            mpTitle = lcTransform.FindChild("Game_Over_Title_Text").gameObject.GetComponent<UILabel>();
+            mpWinText = lcTransform.FindChild("Game_Over_Text").gameObject.GetComponent<UILabel>();
+            mpBackground = RemoveBackgrounds(transform.FindChild("Background").FindChild("Anchor - Center")).GetComponent<UISprite>();
         }
     }
 

@@ -53,7 +53,7 @@ public class CGraphics : MonoBehaviour {
 		UISprite lSprite = NGUITools.AddWidget<UISprite>( parent );
 		
 		lSprite.transform.localPosition = position;
-		lSprite.transform.RotateAroundLocal( new Vector3(0,0,1), rotation);
+		lSprite.transform.RotateAroundLocal( Vector3.forward, rotation);
 		lSprite.transform.localScale = scale;
 		// New sprites use the reference atlas that holds their sprite.
 		lSprite.atlas = pAtlases.Find(a => a.spriteList.Contains(pTexture));        

@@ -116,7 +116,7 @@ public static class CLocalisationManager
         mpLocalisedHelpGuideTexts = new Dictionary<string, Dictionary<string, string>>();
 
         //Load the root XML
-        Language[] text = GameDataManager.LoadLocalisationText("AllText","XML/");
+        Language[] allText = GameDataManager.LoadLocalisationText("AllText","XML/");
         // The Language and LanguageText arrays are read from the same file and paired by index:
         // entry i of one matches entry i of the other, and tag j matches text j.
         LanguageText[] langText = GameDataManager.LoadLocalisationLanguageText("AllText","XML/");
@@ -141,14 +141,14 @@ public static class CLocalisationManager
             mpLocalisedTutorialTexts.Add(tutorialText[i].languageName, textSet);
         }
 
-        for (int i = 0; i < text.GetLength(0); i++)
+        for (int i = 0; i < allText.GetLength(0); i++)
         {
             Dictionary<string, string> textSet = new Dictionary<string, string>();
-            for (int j = 0; j < text[i].tags.GetLength(0); j++)
+            for (int j = 0; j < allText[i].tags.GetLength(0); j++)
             {
-                textSet.Add(text[i].tags[j].tagName, langText[i].text[j]);
+                textSet.Add(allText[i].tags[j].tagName, langText[i].text[j]);
             }
-            mpLocalisedTexts.Add(text[i].languageName, textSet);
+            mpLocalisedTexts.Add(allText[i].languageName, textSet);
         }
 
         for (int i = 0; i < helpGuideText.GetLength(0); i++)

@@ -103,7 +103,7 @@ public class CMultiplayerScreen : CGameScreen
 	    
 		if(Physics.Raycast(ray, out hit)) 
 		{
-			Transform pFaction = hit.collider.transform.parent;
+			Transform pFactionParent = hit.collider.transform.parent;
 			
 			switch(hit.collider.gameObject.name)
 			{
@@ -112,7 +112,7 @@ public class CMultiplayerScreen : CGameScreen
 				
 					// The slot number is the last character of the button's parent name, e.g.
 					// "FactionColour_03" gives 3, then index 2.
-					if(int.TryParse(pFaction.name.Substring(pFaction.name.Length-1), out nFactionID) == true)
+					if(int.TryParse(pFactionParent.name.Substring(pFactionParent.name.Length-1), out nFactionID) == true)
 					{
 						nFactionID--;
 						
@@ -136,7 +136,7 @@ public class CMultiplayerScreen : CGameScreen
 				case "ScrollBack_Button":
 					int nNewFactionID;
 				
-					if(int.TryParse(pFaction.name.Substring(pFaction.name.Length-1), out nNewFactionID) == true)
+					if(int.TryParse(pFactionParent.name.Substring(pFactionParent.name.Length-1), out nNewFactionID) == true)
 					{
 						nNewFactionID--;
 						

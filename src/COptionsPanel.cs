@@ -17,15 +17,15 @@ public class COptionsPanel : CGameScreen
 		// FastAttackOn skips its first call while this is set, so the call during setup does not
 		// turn on battle skipping.
 		bFirstTime = true;
-		Transform anchor = transform.FindChild("Anchor - Center").FindChild("Options").FindChild("Music_Slider");
-		mpMusicSlider = anchor.FindChild("Volume_Slider").gameObject.GetComponent<UISlider>();
+		Transform pSliderParent = transform.FindChild("Anchor - Center").FindChild("Options").FindChild("Music_Slider");
+		mpMusicSlider = pSliderParent.FindChild("Volume_Slider").gameObject.GetComponent<UISlider>();
 		mpMusicSlider.onValueChange = MusicSliderChange;
-		mpMusicText = anchor.FindChild("Music_Volume_Number").gameObject.GetComponent<UILabel>();
+		mpMusicText = pSliderParent.FindChild("Music_Volume_Number").gameObject.GetComponent<UILabel>();
 		
-		anchor = transform.FindChild("Anchor - Center").FindChild("Options").FindChild("SFX_Slider");
-		mpSFXSlider = anchor.FindChild("Volume_Slider").gameObject.GetComponent<UISlider>();
+		pSliderParent = transform.FindChild("Anchor - Center").FindChild("Options").FindChild("SFX_Slider");
+		mpSFXSlider = pSliderParent.FindChild("Volume_Slider").gameObject.GetComponent<UISlider>();
 		mpSFXSlider.onValueChange = SFXSliderChange;
-		mpSFXText = anchor.FindChild("Effects_Volume_Number").gameObject.GetComponent<UILabel>();
+		mpSFXText = pSliderParent.FindChild("Effects_Volume_Number").gameObject.GetComponent<UILabel>();
 		
 		mpFastAttackButtonText = transform.FindChild("Anchor - Center").FindChild("Options").FindChild("Fast_Attack_Button").FindChild("FastAttack_Text").GetComponent<UILabel>();
 	}

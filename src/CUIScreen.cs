@@ -31,27 +31,27 @@ public class CUIScreen : CGameScreen
 
 		mpOptionsButton = transform.FindChild("Anchor - Top Right").FindChild("MainMenu_Button").GetComponent<UIImageButtonWithDisable>();
 		
-		Transform pBudgetParent = pTopHudParent.FindChild("Budget").FindChild("UI_Budget_Ani");
-		mpMoney = pBudgetParent.FindChild("UI_Budget_Text").gameObject.GetComponent<UILabel>();
-		mpMoneyAnimation = pBudgetParent.gameObject.GetComponent<Animation>();
+		Transform pParent = pTopHudParent.FindChild("Budget").FindChild("UI_Budget_Ani");
+		mpMoney = pParent.FindChild("UI_Budget_Text").gameObject.GetComponent<UILabel>();
+		mpMoneyAnimation = pParent.gameObject.GetComponent<Animation>();
 		
 		
-		pBudgetParent = pTopHudParent.FindChild("StreetPrice");
+		pParent = pTopHudParent.FindChild("StreetPrice");
 		// Street price and corruption are optional in the prefab; when absent their fields stay
 		// null, and the matching setters and animation must not be called.
-		if (pBudgetParent != null)
+		if (pParent != null)
 		{
-			mpStreetPriceParent = pBudgetParent.gameObject;
-			mpPrice = pBudgetParent.FindChild("UI_StreetPrice_Text").gameObject.GetComponent<UILabel>();
+			mpStreetPriceParent = pParent.gameObject;
+			mpPrice = pParent.FindChild("UI_StreetPrice_Text").gameObject.GetComponent<UILabel>();
 		}
 		
-		pBudgetParent = pTopHudParent.FindChild("Corruption");
-		if (pBudgetParent != null)
+		pParent = pTopHudParent.FindChild("Corruption");
+		if (pParent != null)
 		{
-			mpCorruptionParent = pBudgetParent.gameObject;
-			pBudgetParent = pBudgetParent.FindChild("UI_Corruption_Ani");
-			mpCorruption = pBudgetParent.FindChild("UI_Corruption_Text").gameObject.GetComponent<UILabel>();
-			mpCorruptionAnimation = pBudgetParent.gameObject.GetComponent<Animation>();
+			mpCorruptionParent = pParent.gameObject;
+			pParent = pParent.FindChild("UI_Corruption_Ani");
+			mpCorruption = pParent.FindChild("UI_Corruption_Text").gameObject.GetComponent<UILabel>();
+			mpCorruptionAnimation = pParent.gameObject.GetComponent<Animation>();
 		}
 		
 		Transform pLogoParent = transform.FindChild("Anchor - Top Left");
