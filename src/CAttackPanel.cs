@@ -77,7 +77,7 @@ public class CAttackPanel : CGameScreen
 		}
 	}
 	
-	public void SetConfirmVisable(bool isEnabled)
+	public void SetConfirmButtonState(bool isEnabled)
 	{
 		mpConfirm.disabled = !isEnabled;
 	}

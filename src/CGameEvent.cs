@@ -693,11 +693,11 @@ public class CGameEvent : CGame
                                             // The confirm button is hidden when the cost cannot be
                                             // paid, but the attack panel still opens so the cost
                                             // is visible.
-                                            CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(true);
+                                            CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(true);
                                         }
                                         else
                                         {
-                                            CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(false);
+                                            CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(false);
                                         }
 
                                         CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetAttackCost(attackCost);

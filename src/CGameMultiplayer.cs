@@ -634,11 +634,11 @@ public class CGameMultiplayer : CGame
 
 								if (FactionCash >= nCost)
 								{
-									CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(true);																		
+									CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(true);																		
 								}
 								else
 								{
-									CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(false);																			
+									CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(false);																			
 								}
 								
 								CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetAttackCost(nCost);

@@ -238,9 +238,9 @@ public class CGameSkirmish : CGameEvent
                                     // GS_Attack is entered.
                                     int cost = (int)(CGame.mpStats.AttackCost * Mathf.Pow((float)mnAttacks,2));
                                     if(FactionCash >= cost){
-                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(true);
+                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(true);
                                     }else{
-                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(false);
+                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(false);
                                     }
                                     CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetAttackCost(cost);
                                     

@@ -257,9 +257,9 @@ public class CGameStory : CGameEvent {
                                     // starts, in ChangeGameState.
                                     int cost = (int)(CGame.mpStats.AttackCost * Mathf.Pow(mnAttacks, 2));
                                     if(FactionCash >= cost) {
-                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(true);
+                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(true);
                                     } else {
-                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(false);
+                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(false);
                                     }
                                     CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetAttackCost(cost);
 

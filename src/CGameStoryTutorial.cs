@@ -538,11 +538,11 @@ public class CGameStoryTutorial : CGame
                                     int attackCost = (int)((float)CStatsManager.Stats.AttackCost * Math.Pow(mnAttacks, 2));
                                     if (FactionCash >= attackCost)
                                     {
-                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(true);
+                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(true);
                                     }
                                     else
                                     {
-                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmVisable(false);
+                                        CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetConfirmButtonState(false);
                                     }
                                     CUIManager.GetOverlay("Attack").GetComponent<CAttackPanel>().SetAttackCost(attackCost);
 
