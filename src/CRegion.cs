@@ -318,12 +318,21 @@ public class CRegion : CNode
 	}
 	
 	/// <summary>
-	/// A region without a bonus icon (no bonus, or corruption in multiplayer) has its bonus object
-	/// hidden, so it is shown here to display the pending count text.
+	/// Whether the bonus object shows an icon: not for no bonus, nor for corruption in
+	/// multiplayer, whose bonus object SetBonusIcon hides.
+	/// </summary>
+	bool HasBonusIcon
+	{
+		get { return !(meBonusRegion == ERegionBonus.RB_None || (meBonusRegion == ERegionBonus.RB_Corruption && CGameManager.meGameMode == EGameMode.GM_Multiplayer)); }
+	}
+	
+	/// <summary>
+	/// A region without a bonus icon has its bonus object hidden, so it is shown here to display
+	/// the pending count text.
 	/// </summary>
 	public void StartTroopDeployment()
 	{
-		if( meBonusRegion == ERegionBonus.RB_None || (meBonusRegion == ERegionBonus.RB_Corruption && CGameManager.meGameMode == EGameMode.GM_Multiplayer) )
+		if( !HasBonusIcon )
 		{
 			mpBonusObject.SetActiveRecursively(true);			
 			mpBonusIcon.alpha = 0.0f;
@@ -352,7 +361,7 @@ public class CRegion : CNode
 	public void CancelTroopDeployment()
 	{
 		mpLabel.text = mnTroops.ToString();
-		if( meBonusRegion == ERegionBonus.RB_None || (meBonusRegion == ERegionBonus.RB_Corruption && CGameManager.meGameMode == EGameMode.GM_Multiplayer) )
+		if( !HasBonusIcon )
 		{
 			mpBonusObject.SetActiveRecursively(false);
 		}
